@@ -1,0 +1,7 @@
+/// <summary>
+/// An absent matchType key leaves Invitation, the enum's zero value.
+/// </summary>
+public class MatchTypeAction
+{
+    public MatchType matchType;
+}

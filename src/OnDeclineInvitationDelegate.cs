@@ -1,0 +1,4 @@
+/// <summary>
+/// Status only; DeclineInvitationResponse.gameUpdate is not passed through.
+/// </summary>
+public delegate void OnDeclineInvitationDelegate(SocialCoreStatus status);

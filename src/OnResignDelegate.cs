@@ -1,0 +1,4 @@
+/// <summary>
+/// Status only; ResignResponse.gameUpdate is not passed through.
+/// </summary>
+public delegate void OnResignDelegate(SocialCoreStatus status);

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ResetPasswordFacebookPanel : TransitionPanel {
+    protected override void OnTransitionStarting()
+    {
+        m_headerPanel.SetPanelHeight(68);
+    }
+
+    public void OnOkayButtonClicked()
+    {
+        // Okay behaves exactly like the back button.
+        OnBackButtonClicked();
+    }
+}

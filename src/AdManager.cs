@@ -1,6 +1,5 @@
 using UnityEngine;
 //Added when loading unity package for ads
-using MiniJSON;
 
 /// <summary>
 /// Ad manager.

@@ -169,7 +169,7 @@ public class AnswerPanel : TransitionPanel
 			return false;
 		}
 
-		if ((int)WKActionType.SubmitAnswers != pendingAction.m_actionType)
+		if ((int)WKActionType.Answer != pendingAction.m_actionType)
 		{
 			return false;
 		}
@@ -181,7 +181,7 @@ public class AnswerPanel : TransitionPanel
 		// Kept so that a failed retry can be written back unchanged.
 		m_pendingAction = pendingAction;
 		SocialCoreManager.GetInstance().TakeTurn(pendingAction.m_gameId, pendingAction.m_turnId,
-			(int)WKActionType.SubmitAnswers,
+			(int)WKActionType.Answer,
 			pendingAction.m_actionData,
 			pendingAction.m_usedTokens,
 			OnTakeTurnResponse);
@@ -465,7 +465,7 @@ public class AnswerPanel : TransitionPanel
 	public WKPendingAction CreatePendingAction(string actionJson)
 	{
 		return new WKPendingAction(m_gameData.m_gameId, m_gameData.m_turnId,
-			(int)WKActionType.SubmitAnswers,
+			(int)WKActionType.Answer,
 			actionJson,
 			GetUsedTokens());
 	}
@@ -494,7 +494,7 @@ public class AnswerPanel : TransitionPanel
 		m_pendingAction = CreatePendingAction(actionJson);
 
 		SocialCoreManager.GetInstance().TakeTurn(m_gameData.m_gameId, m_gameData.m_turnId,
-			(int)WKActionType.SubmitAnswers,
+			(int)WKActionType.Answer,
 			actionJson,
 			GetUsedTokens(),
 			OnTakeTurnResponse);

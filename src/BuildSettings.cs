@@ -22,6 +22,11 @@ public class BuildSettings : MonoBehaviour
 		get { return m_isFreeVersion; }
 	}
 
+	public static string PackageName
+	{
+		get { return "com.dalribex.categorical.free"; }
+	}
+
 	public static string FacebookUrlSchemeSuffix
 	{
 		get { return m_facebookUrlSchemeSuffix; }

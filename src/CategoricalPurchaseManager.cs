@@ -339,7 +339,7 @@ public class CategoricalPurchaseManager : PurchaseManager
     private void OnRemoveAdsResponse(SocialCoreStatus status)
     {
         // Any status other than OK leaves the ad state unchanged.
-        if (status == SocialCoreStatus.OK)
+        if (status == SocialCoreStatus.Success)
         {
             AdManager.RemoveAds();
             PersistentData.SetAdsRemoved(true);

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class CategoryWidgetBase : MonoBehaviour
 {
-    protected void ExpandWidget(UIWidget widget, float yExpansion, bool makePixelPerfect)
+    protected void ExpandWidget(UIWidget widget, float yExpansion, bool makePixelPerfect = false)
     {
         var widgetTransform = widget.transform;
         var scale = widgetTransform.localScale;
@@ -22,7 +22,7 @@ public class CategoryWidgetBase : MonoBehaviour
         widget.MakePixelPerfect();
     }
 
-    protected void ExpandWidgetHorizontally(UIWidget widget, float xExpansion, bool makePixelPerfect)
+    protected void ExpandWidgetHorizontally(UIWidget widget, float xExpansion, bool makePixelPerfect = false)
     {
         var widgetTransform = widget.transform;
         var scale = widgetTransform.localScale;
@@ -37,7 +37,7 @@ public class CategoryWidgetBase : MonoBehaviour
         widget.MakePixelPerfect();
     }
 
-    protected void MoveWidget(UIWidget widget, float yMovement, bool makePixelPerfect)
+    protected void MoveWidget(UIWidget widget, float yMovement, bool makePixelPerfect = false)
     {
         var transform = widget.transform;
         var pos = transform.localPosition;
@@ -53,7 +53,7 @@ public class CategoryWidgetBase : MonoBehaviour
         widget.MakePixelPerfect();
     }
 
-    protected void MoveTransform(Transform t, float yMovement, bool makePixelPerfect)
+    protected void MoveTransform(Transform t, float yMovement, bool makePixelPerfect = false)
     {
         var pos = t.localPosition;
         pos.y -= yMovement;

@@ -68,7 +68,7 @@ public class ChangeInitialUsernamePanel : TransitionPanel
         {
             m_transitionManager.TransitionForward(m_usernameUnavailablePanel);
         }
-        else if (status == SocialCoreStatus.SUCCESS)
+        else if (status == SocialCoreStatus.Success)
         {
             // Success leads to the same place as skipping: the game list, scrolled back to the
             // top.

@@ -316,7 +316,7 @@ public class ChatPanel : TransitionPanel
         FCUtility.Log("Game data update finished!");
 
         // Only a successful update that found new data redraws the chat.
-        if (status != SocialCoreStatus.SUCCESS)
+        if (status != SocialCoreStatus.Success)
         {
             return;
         }
@@ -489,7 +489,7 @@ public class ChatPanel : TransitionPanel
         {
             m_transitionManager.TransitionForward(m_unknownErrorPanel, false);
         }
-        else if (status == SocialCoreStatus.SUCCESS)
+        else if (status == SocialCoreStatus.Success)
         {
             FCUtility.Log("Success!");
             // The input is cleared only on success, so a failed send keeps the text. Messages are

@@ -125,7 +125,7 @@ public class ConfirmFacebookGamePanel : TransitionPanel
     {
       m_transitionManager.TransitionForward(m_facebookUserNotFoundPanel);
     }
-    else if (status == SocialCoreStatus.OK)
+    else if (status == SocialCoreStatus.Success)
     {
       // gameUpdate is read only on OK.
       m_overviewPanel.GameId = gameUpdate.gameId;

@@ -64,7 +64,7 @@ public class ConfirmPurchasePanel : TransitionPanel
       m_itemAlreadyOwnedPanel.BackButtonTarget = m_shopPanel;
       m_transitionManager.TransitionForward(m_itemAlreadyOwnedPanel);
     }
-    else if (status == SocialCoreStatus.OK)
+    else if (status == SocialCoreStatus.Success)
     {
       // On success the panel goes backward straight to the shop.
       m_transitionManager.TransitionBackward(m_shopPanel);

@@ -64,7 +64,7 @@ public class EditEmailPanel : TransitionPanel
     {
       m_transitionManager.TransitionForward(m_incorrectAuthTokenPanel);
     }
-    else if (status == SocialCoreStatus.OK)
+    else if (status == SocialCoreStatus.Success)
     {
       // Sets the flag before going back, so the settings panel sees it on arrival.
       m_settingsPanel.EmailUpdated = true;

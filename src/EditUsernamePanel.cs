@@ -70,7 +70,7 @@ public class EditUsernamePanel : TransitionPanel
     {
       m_transitionManager.TransitionForward(m_usernameUnavailablePanel);
     }
-    else if (status == SocialCoreStatus.OK)
+    else if (status == SocialCoreStatus.Success)
     {
       // Sets the flag before going back, so the settings panel sees it on arrival.
       m_settingsPanel.UsernameUpdated = true;

@@ -71,7 +71,7 @@ public class EnterEmailPanel : TransitionPanel
         m_transitionManager.TransitionForward(m_enterPasswordPanel);
       }
     }
-    else if (status == SocialCoreStatus.OK || status == SocialCoreStatus.InvalidUsernameFormat)
+    else if (status == SocialCoreStatus.Success || status == SocialCoreStatus.InvalidUsernameFormat)
     {
       m_changeInitialUsernamePanel.m_assignedUsername = username;
       m_changeInitialUsernamePanel.m_usernameInput.defaultText = username;

@@ -3,12 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-/// <summary>
-/// timedOut is true only when the manager's own timer expired, and success is then false.
-/// </summary>
-public delegate void OnFacebookLoginDelegate(bool success, bool timedOut);
-public delegate void OnFacebookReauthorizationDelegate(bool success, bool timedOut, string error);
-
 public class FCFacebookManager : MonoBehaviour
 {
 	public const float DEFAULT_REQUEST_TIMEOUT = 30;

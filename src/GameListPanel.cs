@@ -362,7 +362,7 @@ public class GameListPanel : TransitionPanel
     private void OnGameDataUpdateFinished(SocialCoreStatus status, bool foundUpdates)
     {
         // A failed update, or one with no changes, leaves the list untouched.
-        if(status != SocialCoreStatus.SocialCoreStatusOK)
+        if(status != SocialCoreStatus.Success)
         {
             return;
         }

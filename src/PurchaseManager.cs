@@ -23,10 +23,10 @@ public class PurchaseManager : MonoBehaviour
 		public string m_productName;
 		public string m_price;
 		public string m_productId;
-		public IAPShopItem(string productName, string price, string productId)
+		public IAPShopItem(string name, string cost, string productId)
 		{
-			m_productName = productName;
-			m_price = price;
+			m_productName = name;
+			m_price = cost;
 			m_productId = productId;
 		}
 	}

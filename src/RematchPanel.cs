@@ -105,7 +105,7 @@ public class RematchPanel : TransitionPanel {
         {
             m_transitionManager.TransitionForward(m_maximumActiveGamesPanel);
         }
-        else if (status == SocialCoreStatus.OK)
+        else if (status == SocialCoreStatus.Success)
         {
             // gameUpdate is read only on OK; the other statuses never touch it.
             m_overviewPanel.GameId = gameUpdate.gameId;

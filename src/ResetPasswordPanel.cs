@@ -44,7 +44,7 @@ public class ResetPasswordPanel : TransitionPanel {
             // Facebook accounts get their own panel rather than the success panel.
             m_transitionManager.TransitionForward(m_resetPasswordFacebookPanel);
         }
-        else if (status == SocialCoreStatus.OK)
+        else if (status == SocialCoreStatus.Success)
         {
             m_transitionManager.TransitionForward(m_resetPasswordSuccessPanel);
         }

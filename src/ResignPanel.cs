@@ -43,7 +43,7 @@ public class ResignPanel : TransitionPanel {
         {
             m_transitionManager.TransitionForward(m_incorrectAuthTokenPanel);
         }
-        else if (status == SocialCoreStatus.OK)
+        else if (status == SocialCoreStatus.Success)
         {
             // Success alone moves backward, returning to the overview.
             m_transitionManager.TransitionBackward(m_overviewPanel);

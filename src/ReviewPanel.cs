@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using JsonFx.Json;
 using UnityEngine;
 
 public class ReviewPanel : TransitionPanel
@@ -149,8 +148,8 @@ public class ReviewPanel : TransitionPanel
 		}
 
 		// only submit challenges and continue game actions are resent from this panel
-		if (pendingAction.m_actionType != (int)TakeTurnType.SubmitChallenges &&
-			pendingAction.m_actionType != (int)TakeTurnType.ContinueGame)
+		if (pendingAction.m_actionType != (int)WKActionType.ReviewWithChallenges &&
+			pendingAction.m_actionType != (int)WKActionType.Review)
 		{
 			return false;
 		}
@@ -409,7 +408,7 @@ public class ReviewPanel : TransitionPanel
 		FCUtility.Log("Finished serializing SubmitChallenges data");
 
 		int actionType = (null == challenges ?
-		                  (int) TakeTurnType.ContinueGame : (int) TakeTurnType.SubmitChallenges);
+		                  (int) WKActionType.Review : (int) WKActionType.ReviewWithChallenges);
 
 		m_pendingAction = new WKPendingAction(m_gameData.m_gameId, m_gameData.m_turnId, actionType, actionJson, 0);
 		SocialCoreManager.GetInstance().TakeTurn(m_gameData.m_gameId, m_gameData.m_turnId,
@@ -446,7 +445,7 @@ public class ReviewPanel : TransitionPanel
 			m_unknownErrorPanel.BackButtonTarget = m_overviewPanel;
 			m_transitionManager.TransitionForward(m_unknownErrorPanel);
 		}
-		else if (status == SocialCoreStatus.OK)
+		else if (status == SocialCoreStatus.Success)
 		{
 			PersistentData.DeletePendingAction(m_gameData.m_gameId);
 			// have to set it before transition forward because setting it in the panel doesn't work for some reason

@@ -62,7 +62,7 @@ public class SceneController : MonoBehaviour
 		int accountType = socialCoreManager.GetLoggedInAccountType();
 
 		// if we're a guest and facebook link account isn't hidden, show facebook link login first
-		if (accountType == (int)AuthenticationType.Unknown)
+		if (accountType == (int)AccountType.Unknown)
 		{
 			if (socialCoreManager.GetFacebookLinkEnabled())
 			{
@@ -75,7 +75,7 @@ public class SceneController : MonoBehaviour
 				ShowGameListPanel();
 			}
 		}
-		else if (accountType == (int) AuthenticationType.Facebook)
+		else if (accountType == (int) AccountType.Facebook)
 		{
 			FacebookLogin(OnFacebookAccountLogin);
 		}
@@ -168,7 +168,7 @@ public class SceneController : MonoBehaviour
 		    PersistentData.IsPushEnabled(loggedInUserId))
 		{
 			yield return new WaitForSeconds(1.0f);
-			scm.RegisterPushToken(true);
+			scm.RegisterPushToken(true, null);
 		}
 	}
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMatchThreeServer;
 
 /// <summary>
 /// Share screen for one image. ImagePath must be set before a share button is tapped, because both

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using TMatchThreeServer;
 
 /// <summary>
 /// Shop screen. Category packs cost tokens, more tokens come from the IAP shop, and the remove-ads

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMatchThreeServer;
 
 /// <summary>
 /// Sign-out confirmation. The push token is unregistered first, and the local logout happens only

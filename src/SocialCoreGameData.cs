@@ -159,31 +159,31 @@ public class SocialCoreGameData
 	public virtual void ApplyGameAction(GameAction action, bool isExistingGame, bool allowRecentlyFinished)
 	{
 		int actionType = action.actionType;
-		if (actionType == (int)SocialCoreGameActionType.State)
+		if (actionType == (int)GameAction.ActionType.GameState)
 		{
 			ApplyGameStateAction(action, isExistingGame, allowRecentlyFinished);
 		}
-		else if (actionType == (int)SocialCoreGameActionType.Player)
+		else if (actionType == (int)GameAction.ActionType.PlayerState)
 		{
 			ApplyPlayerStateAction(action);
 		}
-		else if (actionType == (int)SocialCoreGameActionType.PlayerList)
+		else if (actionType == (int)GameAction.ActionType.PlayerStateList)
 		{
 			ApplyPlayerStateListAction(action);
 		}
-		else if (actionType == (int)SocialCoreGameActionType.Turn)
+		else if (actionType == (int)GameAction.ActionType.Turn)
 		{
 			ApplyTurnAction(action);
 		}
-		else if (actionType == (int)SocialCoreGameActionType.NonTurnState)
+		else if (actionType == (int)GameAction.ActionType.NonTurnState)
 		{
 			ApplyNonTurnStateAction(action);
 		}
-		else if (actionType == (int)SocialCoreGameActionType.Message)
+		else if (actionType == (int)GameAction.ActionType.Message)
 		{
 			ApplyMessageAction(action, isExistingGame);
 		}
-		else if (actionType == (int)SocialCoreGameActionType.MatchType)
+		else if (actionType == (int)GameAction.ActionType.MatchType)
 		{
 			ApplyMatchTypeAction(action);
 		}

@@ -4,5 +4,7 @@
 public enum SocialCoreGameStatus
 {
 	Inactive = 0,
-	Active = 1
+	Active = 1,
+	Finished,
+	AbortedByTimeout
 }

@@ -106,7 +106,7 @@ public class StartGameByEmailPanel : TransitionPanel
             this.m_transitionManager.TransitionForward(this.m_maximumActiveGamesPanel);
             return;
         }
-        if (status == SocialCoreStatus.StatusOk)
+        if (status == SocialCoreStatus.Success)
         {
             this.m_overviewPanel.GameId = gameUpdate.gameId;
             this.m_transitionManager.TransitionForward(this.m_overviewPanel);

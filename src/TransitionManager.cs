@@ -108,7 +108,7 @@ public class TransitionManager : MonoBehaviour
 			// deactivated. The redirect is skipped while the error panel is showing, so that panel
 			// can still be left.
 			if (!m_socialCoreManager.IsAuthTokenValid() || 
-				(m_socialCoreManager.GetLoggedInAccountType() == SocialCoreAccountType.Facebook && !m_facebookManager.IsSessionValid()))
+				(m_socialCoreManager.GetLoggedInAccountType() == AccountType.Facebook && !m_facebookManager.IsSessionValid()))
 			{
 				inPanel.DeactivatePanel();
 				inPanel = m_incorrectAuthTokenPanel;

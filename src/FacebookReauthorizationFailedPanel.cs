@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Message screen: the Facebook publish permission was not granted or the request timed out. Okay
+/// returns the same way as back.
+/// </summary>
+public class FacebookReauthorizationFailedPanel : TransitionPanel
+{
+	protected override void OnTransitionStarting()
+	{
+		// Sets this panel's header height as the incoming pan starts.
+		m_headerPanel.SetPanelHeight(68.0f);
+	}
+	
+	// Button Event Methods
+	public void OnOkayButtonClicked()
+	{
+		// Okay behaves like back and returns to the previous panel.
+		OnBackButtonClicked();
+	}
+}

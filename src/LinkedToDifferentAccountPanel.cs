@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Message screen: this Facebook profile is already linked to another account. Okay returns the same way as back.
+/// </summary>
+public class LinkedToDifferentAccountPanel : TransitionPanel
+{
+	protected override void OnTransitionStarting()
+	{
+		// Sets this panel's header height as the incoming pan starts.
+		m_headerPanel.SetPanelHeight(68.0f);
+	}
+	
+	// Button Event Methods
+	public void OnOkayButtonClicked()
+	{
+		// Okay behaves like back and returns to the previous panel.
+		OnBackButtonClicked();
+	}
+}

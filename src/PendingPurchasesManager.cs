@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The queue of token purchases the server has not yet credited. A purchase is written to the data
+/// folder before it is sent, so one that cannot be sent now (no connection) is sent by a later call,
+/// in this session or the next. Requests go out one at a time, oldest first.
+/// </summary>
+public class PendingPurchasesManager : MonoBehaviour
+{
+	#region Types
+
+	private class PendingPurchase
+	{
+		public string m_userId;
+		public string m_data;
+		public string m_signature;
+
+		public PendingPurchase(string userId, string data, string signature)
+		{
+			m_userId = (null == userId) ? string.Empty : userId;
+			m_data = (null == data) ? string.Empty : data;
+			m_signature = (null == signature) ? string.Empty : signature;
+		}
+	}
+
+	#endregion
+
+	#region Member Data
+
+	// Stored as an EasySave string array of (userId, data, signature) triples, oldest first.
+	private const string PENDING_PURCHASES_FILE_NAME = "pendingPurchases.fcx";
+	private const int FIELDS_PER_PURCHASE = 3;
+
+	private List<PendingPurchase> m_pendingPurchases;
+	private PendingPurchase m_requestInFlight;
+
+	#endregion
+
+	#region MonoBehaviour Methods
+
+	private void Start()
+	{
+		// Purchases left over from the last session go out again.
+		SendPendingRequests();
+	}
+
+	#endregion
+
+	#region Public Methods
+
+	/// <summary>
+	/// Queues a purchase and saves the queue. The store hands over every purchase it still holds
+	/// each time it re-reads its inventory, so a purchase already queued is not queued again.
+	/// </summary>
+	public void AddPurchase(string userId, string data, string signature)
+	{
+		LoadPendingPurchases();
+
+		PendingPurchase purchase = new PendingPurchase(userId, data, signature);
+		for (int i = 0, count = m_pendingPurchases.Count; i < count; ++i)
+		{
+			PendingPurchase queued = m_pendingPurchases[i];
+			if (queued.m_data == purchase.m_data && queued.m_signature == purchase.m_signature)
+			{
+				return;
+			}
+		}
+
+		m_pendingPurchases.Add(purchase);
+		SavePendingPurchases();
+	}
+
+	/// <summary>
+	/// Sends the oldest queued purchase to the server, and each next one as the one before is
+	/// answered. Does nothing while a request is in flight. A purchase the server answered is taken
+	/// off the queue; when the server cannot be reached the queue stays as it is and sending stops
+	/// until the next call.
+	/// </summary>
+	public void SendPendingRequests()
+	{
+		LoadPendingPurchases();
+
+		if (null != m_requestInFlight || 0 == m_pendingPurchases.Count)
+		{
+			return;
+		}
+
+		SocialCoreManager socialCoreManager = SocialCoreManager.GetInstance();
+		if (null == socialCoreManager)
+		{
+			return;
+		}
+
+		m_requestInFlight = m_pendingPurchases[0];
+		socialCoreManager.AddPurchasedTokens(m_requestInFlight.m_userId, m_requestInFlight.m_data,
+			m_requestInFlight.m_signature, OnAddPurchasedTokensResponse);
+	}
+
+	#endregion
+
+	#region Private Methods
+
+	private void OnAddPurchasedTokensResponse(SocialCoreStatus status, int numTokens, string signature)
+	{
+		PendingPurchase sentPurchase = m_requestInFlight;
+		m_requestInFlight = null;
+
+		if (IsServerUnreachable(status))
+		{
+			FCUtility.Log("PendingPurchasesManager: purchase kept for later, status " + status);
+			return;
+		}
+
+		if (SocialCoreStatus.Success == status)
+		{
+			// The server echoes the signature of the purchase it credited.
+			PendingPurchase creditedPurchase = FindPurchase(signature);
+			RemovePurchase((null != creditedPurchase) ? creditedPurchase : sentPurchase);
+		}
+		else
+		{
+			// Refused by the server (for example an invalid signature): sending it again would be
+			// refused again and hold up the purchases behind it. The store still holds the purchase
+			// and hands it over again when it next re-reads its inventory.
+			FCUtility.Log("PendingPurchasesManager: purchase refused by the server, status " + status);
+			RemovePurchase(sentPurchase);
+		}
+
+		SendPendingRequests();
+	}
+
+	/// <summary>
+	/// No answer from the server (timeout, no connection, HTTP failure) or a passing server error.
+	/// </summary>
+	private static bool IsServerUnreachable(SocialCoreStatus status)
+	{
+		return SocialCoreStatus.RequestTimedOut == status
+			|| SocialCoreStatus.UnableToConnect == status
+			|| SocialCoreStatus.UnknownError == status
+			|| SocialCoreStatus.UnknownServerError == status;
+	}
+
+	private PendingPurchase FindPurchase(string signature)
+	{
+		if (string.IsNullOrEmpty(signature))
+		{
+			return null;
+		}
+
+		for (int i = 0, count = m_pendingPurchases.Count; i < count; ++i)
+		{
+			if (m_pendingPurchases[i].m_signature == signature)
+			{
+				return m_pendingPurchases[i];
+			}
+		}
+		return null;
+	}
+
+	private void RemovePurchase(PendingPurchase purchase)
+	{
+		if (null != purchase && m_pendingPurchases.Remove(purchase))
+		{
+			SavePendingPurchases();
+		}
+	}
+
+	private void LoadPendingPurchases()
+	{
+		if (null != m_pendingPurchases)
+		{
+			return;
+		}
+
+		m_pendingPurchases = new List<PendingPurchase>();
+
+		if (!PersistentData.FileExists(PENDING_PURCHASES_FILE_NAME))
+		{
+			return;
+		}
+
+		string[] rawData = EasySave.loadStringArray(PENDING_PURCHASES_FILE_NAME);
+		if (null == rawData)
+		{
+			return;
+		}
+
+		for (int i = 0; i + FIELDS_PER_PURCHASE <= rawData.Length; i += FIELDS_PER_PURCHASE)
+		{
+			m_pendingPurchases.Add(new PendingPurchase(rawData[i], rawData[i + 1], rawData[i + 2]));
+		}
+	}
+
+	private void SavePendingPurchases()
+	{
+		if (0 == m_pendingPurchases.Count)
+		{
+			PersistentData.DeleteFile(PENDING_PURCHASES_FILE_NAME);
+			return;
+		}
+
+		string[] rawData = new string[m_pendingPurchases.Count * FIELDS_PER_PURCHASE];
+		for (int i = 0, count = m_pendingPurchases.Count; i < count; ++i)
+		{
+			PendingPurchase purchase = m_pendingPurchases[i];
+			rawData[i * FIELDS_PER_PURCHASE] = purchase.m_userId;
+			rawData[i * FIELDS_PER_PURCHASE + 1] = purchase.m_data;
+			rawData[i * FIELDS_PER_PURCHASE + 2] = purchase.m_signature;
+		}
+		EasySave.save(rawData, PENDING_PURCHASES_FILE_NAME);
+	}
+
+	#endregion
+}

@@ -17,7 +17,8 @@ public class FacebookFriendButton : MonoBehaviour
 
 	/// <summary>
 	/// The picture stays hidden until UpdateIcon gives it a texture. Drag events go to
-	/// forwardEventsTarget so the list scrolls when a drag starts on a row.
+	/// forwardEventsTarget so the list scrolls when a drag starts on a row. Sets the row's
+	/// LayoutItem height.
 	/// </summary>
 	public void Initialize(FBFriendInfo friendInfo, SelectFacebookFriendPanel panel, GameObject forwardEventsTarget)
 	{
@@ -33,6 +34,12 @@ public class FacebookFriendButton : MonoBehaviour
 
 		m_nameLabel.text = m_displayName;
 		FCUtility.TruncateLabel(m_nameLabel);
+
+		// The row is measured with every widget shown, so its height does not depend on whether the
+		// picture has arrived or the row is pressed.
+		m_profilePicture.enabled = true;
+		m_backgroundSprite.enabled = true;
+		this.GetComponent<LayoutItem>().CalculateHeight();
 
 		UpdateIcon(null);
 		SetBackgroundEnabled(false);

@@ -13,6 +13,9 @@ public class IAPShopItemButton : MonoBehaviour
 	public UILabel m_priceLabel;
 	public UISlicedSprite m_backgroundSprite;
 
+	/// <summary>
+	/// Sets the row's LayoutItem height.
+	/// </summary>
 	public void Initialize(PurchaseManager.IAPShopItem item, IAPShopPanel panel)
 	{
 		m_iapShopPanel = panel;
@@ -20,6 +23,11 @@ public class IAPShopItemButton : MonoBehaviour
 
 		m_nameLabel.text = item.m_productName;
 		m_priceLabel.text = item.m_price;
+
+		// The row is measured with the press background shown, so its height does not depend on
+		// the press state.
+		SetBackgroundEnabled(true);
+		this.GetComponent<LayoutItem>().CalculateHeight();
 
 		SetBackgroundEnabled(false);
 	}

@@ -104,9 +104,7 @@ public class IAPShopPanel : TransitionPanel
 			IAPShopItemButton button = buttonTransform.GetComponent<IAPShopItemButton>();
 			button.Initialize(item, this);
 
-			LayoutItem layoutItem = button.GetComponent<LayoutItem>();
-			layoutItem.CalculateHeight();
-			m_layout.AddItem(layoutItem);
+			m_layout.AddItem(button.GetComponent<LayoutItem>());
 
 			m_buttons.Add(button);
 		}

@@ -47,14 +47,15 @@ public class ScreenshotCreator : MonoBehaviour
 	/// <summary>
 	/// Fills the card with the round and the widget's category and answers, waits delay seconds (a
 	/// negative or zero delay waits one frame, for the card to be drawn) and writes the card's image
-	/// to path. quality (0..1) is the JPEG quality; PNG ignores it. The callback always comes, on a
-	/// later frame.
+	/// to path. The engine encodes PNG only, so both formats are written as PNG (image readers go by
+	/// the content, not the ".jpg" name) and quality, the JPEG quality, is not used. The callback
+	/// always comes, on a later frame.
 	/// </summary>
 	public void TakeScreenshot(int roundIndex, string requiredLetters, string bonusLetters, ScoreWidget widget,
 		float delay, float quality, ImageFormat format, string path, ScreenshotFinishedDelegate callback)
 	{
-		StartCoroutine(TakeScreenshotCoroutine(roundIndex, requiredLetters, bonusLetters, widget, delay, quality,
-			format, path, callback));
+		StartCoroutine(TakeScreenshotCoroutine(roundIndex, requiredLetters, bonusLetters, widget, delay, path,
+			callback));
 	}
 
 	#endregion
@@ -62,8 +63,7 @@ public class ScreenshotCreator : MonoBehaviour
 	#region Private Methods
 
 	private IEnumerator TakeScreenshotCoroutine(int roundIndex, string requiredLetters, string bonusLetters,
-		ScoreWidget widget, float delay, float quality, ImageFormat format, string path,
-		ScreenshotFinishedDelegate callback)
+		ScoreWidget widget, float delay, string path, ScreenshotFinishedDelegate callback)
 	{
 		ComposeCard(roundIndex, requiredLetters, bonusLetters, widget);
 
@@ -76,7 +76,7 @@ public class ScreenshotCreator : MonoBehaviour
 			yield return null;
 		}
 
-		byte[] imageBytes = CaptureCard(format, quality);
+		byte[] imageBytes = CaptureCard();
 
 		if (null != m_card)
 		{
@@ -149,7 +149,7 @@ public class ScreenshotCreator : MonoBehaviour
 	/// <summary>
 	/// The card's image in pixels: the card's size in UI units times the pixels per unit.
 	/// </summary>
-	private byte[] CaptureCard(ImageFormat format, float quality)
+	private byte[] CaptureCard()
 	{
 		Transform cardTransform = (null != m_card) ? m_card.transform : transform;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(cardTransform);

@@ -161,9 +161,7 @@ public class SelectFacebookFriendPanel : TransitionPanel
 			FacebookFriendButton button = buttonTransform.GetComponent<FacebookFriendButton>();
 			button.Initialize(friendInfo, this, m_dragPanelContents.gameObject);
 
-			LayoutItem layoutItem = button.GetComponent<LayoutItem>();
-			layoutItem.CalculateHeight();
-			m_layout.AddItem(layoutItem);
+			m_layout.AddItem(button.GetComponent<LayoutItem>());
 
 			m_buttons.Add(button);
 			// The first row for an id gets its picture updates.

@@ -81,6 +81,7 @@ public class SocialCoreManager : MonoBehaviour
 	private string m_textureMapId;
 	private string m_prefabStr;
 	public Transform m_gameDataFactoryPrefab;
+	public string m_serverRoot = WEB_SERVER_HTTPS_ROOT;
 
 	// server calls
 	private static SocialCoreManager s_singletonInstance;
@@ -376,15 +377,15 @@ public class SocialCoreManager : MonoBehaviour
 	// server calls
 	private string GetWebAddress(string path)
 	{
-		return WEB_SERVER_HTTP_ROOT + path;
+		return m_serverRoot + path;
 	}
 
 	/// <summary>
-	/// All requests are built with this address, so they all go to the web HTTPS root.
+	/// All requests are built with this address, so they all go to the server root setting.
 	/// </summary>
 	private string GetSecureWebAddress(string path)
 	{
-		return WEB_SERVER_HTTPS_ROOT + path;
+		return m_serverRoot + path;
 	}
 
 	/// <summary>

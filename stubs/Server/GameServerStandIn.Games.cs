@@ -20,10 +20,11 @@ namespace GameServer
         public const int WaitingToInvite = 0, Invited = 1, DeclinedInvitation = 2, Waiting = 4, TakingTurn = 5,
             Resigned = 6, Won = 9;
         public const int MatchInvitation = 0, MatchRandom = 1;
+        public const int GameFinished = 2;
         public const int Rounds = 3, LastStep = 18;
 
         public int CategoriesPerRound = 6;
-        public int RequiredLetterCount = 3;
+        public int RequiredLetterCount = 2;
         public int BonusLetterCount = 2;
         const string RequiredAlphabet = "ABCDEFGHIJKLMNOPRSTW";
         const string Alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
@@ -365,7 +366,7 @@ namespace GameServer
             {
                 SetStatuses(g, me, (0, Waiting), (1, Waiting));
                 g.Active = false;
-                Append(g, me, ActGameState, 0, new JObject { ["gameStatus"] = 0 }.ToString(Formatting.None));
+                Append(g, me, ActGameState, 0, new JObject { ["gameStatus"] = GameFinished }.ToString(Formatting.None));
             }
             else if (g.Players.Count > 1)
                 SetStatuses(g, me, (0, StatusFor(g, 0)), (1, StatusFor(g, 1)));
@@ -439,7 +440,7 @@ namespace GameServer
             for (int i = 0; i < g.Players.Count; i++) if (i != me) changes.Add((i, Won));
             SetStatuses(g, me, changes.ToArray());
             g.Active = false;
-            Append(g, me, ActGameState, 0, new JObject { ["gameStatus"] = 0 }.ToString(Formatting.None));
+            Append(g, me, ActGameState, 0, new JObject { ["gameStatus"] = GameFinished }.ToString(Formatting.None));
             return WithUpdate(Success, g, IntField(f, "actionId", 0));
         }
 
@@ -454,7 +455,7 @@ namespace GameServer
             if (me == 0 || (status != WaitingToInvite && status != Invited)) return Status(UserNotInvited);
             SetStatuses(g, me, (me, DeclinedInvitation));
             g.Active = false;
-            Append(g, me, ActGameState, 0, new JObject { ["gameStatus"] = 0 }.ToString(Formatting.None));
+            Append(g, me, ActGameState, 0, new JObject { ["gameStatus"] = GameFinished }.ToString(Formatting.None));
             return WithUpdate(Success, g, IntField(f, "actionId", 0));
         }
     }

@@ -68,6 +68,9 @@ namespace UnityEngine
 			Scene.Frame(deltaTime);
 		}
 
+		// How many WWW requests are waiting for their answer (game time must not outrun real time meanwhile).
+		public static int RequestsInFlight { get { return WWW.s_inFlight; } }
+
 		// Sends OnApplicationPause(paused) to every enabled script on an active object.
 		public static void Pause(bool paused) { Scene.Pause(paused); }
 

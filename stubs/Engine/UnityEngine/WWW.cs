@@ -18,6 +18,7 @@ namespace UnityEngine
 	public sealed class WWW : IDisposable
 	{
 		private static readonly HttpClient s_client = CreateClient();
+		internal static int s_inFlight;
 
 		private readonly string m_url;
 		private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
@@ -41,6 +42,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			m_url = url;
+			Interlocked.Increment(ref s_inFlight);
 			HttpRequestMessage request;
 			try
 			{
@@ -190,6 +192,7 @@ namespace UnityEngine
 		{
 			m_error = error;
 			m_isDone = true;
+			Interlocked.Decrement(ref s_inFlight);
 		}
 
 		#endregion

@@ -1,0 +1,242 @@
+// Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
+// and takes typed commands in place of touches and the screen:
+//   show               the active panel, then its active labels and inputs, numbered, and the spinner state
+//   type N TEXT        TEXT into input N (of the last show), then deselect it as a tap elsewhere would
+//   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
+//                      that has METHOD
+//   wait SECONDS       let the game run
+//   pause / resume     the application goes to the background and back
+//   quit
+// After each command the frames run until the screen settles (no request, transition or spinner).
+// Game time runs at real speed while a request is in flight (the scripts time requests with Time.time).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public class PlayerSession
+{
+	private const float FRAME = 1f / 30f;
+	private const float SETTLE_LIMIT = 60f;
+
+	private readonly SceneBuilder m_scene = new SceneBuilder();
+	private readonly List<UIInput> m_shownInputs = new List<UIInput>();
+
+	public bool Quit { get; private set; }
+	public SceneBuilder Scene { get { return m_scene; } }
+
+	public PlayerSession(string serverRoot, string dataPath)
+	{
+		if (!string.IsNullOrEmpty(dataPath))
+		{
+			EngineHost.DataPath = dataPath;
+		}
+		EngineHost.Quiet = Environment.GetEnvironmentVariable("PLAYER_LOG") == null;
+		m_scene.Build(serverRoot);
+		Settle(0.5f);
+	}
+
+	public TransitionPanel ActivePanel
+	{
+		get { return m_scene.TransitionManager.ActivePanel; }
+	}
+
+	/// <summary>
+	/// Runs one typed command and returns what it prints.
+	/// </summary>
+	public string Run(string line)
+	{
+		string[] words = (line ?? "").Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return "";
+		}
+		switch (words[0])
+		{
+			case "show":
+				return Show();
+			case "type":
+				return Type(words);
+			case "tap":
+				return Tap(words);
+			case "wait":
+				Advance(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+				Settle(0f);
+				return "";
+			case "pause":
+				EngineHost.Pause(true);
+				return "";
+			case "resume":
+				EngineHost.Pause(false);
+				Settle(0.5f);
+				return "";
+			case "quit":
+				Quit = true;
+				PlayerPrefs.Save();
+				return "";
+			default:
+				return "unknown command: " + words[0] + "\n";
+		}
+	}
+
+	private string Show()
+	{
+		StringBuilder text = new StringBuilder();
+		TransitionPanel panel = ActivePanel;
+		text.Append("panel: ").Append(panel == null ? "(none)" : panel.GetType().Name).Append('\n');
+		m_shownInputs.Clear();
+		if (panel != null)
+		{
+			IEnumerable<string> buttons = panel.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(m => m.Name.StartsWith("On") && m.Name.EndsWith("Clicked") && m.GetParameters().Length == 0).Select(m => m.Name).Distinct();
+			text.Append("  buttons: ").Append(string.Join(" ", buttons)).Append('\n');
+			int number = 0;
+			foreach (Component widget in Under(panel.transform).SelectMany(t => t.GetComponents<Component>()))
+			{
+				UIInput input = widget as UIInput;
+				UILabel label = widget as UILabel;
+				if (input != null)
+				{
+					m_shownInputs.Add(input);
+					text.Append("  input ").Append(m_shownInputs.Count).Append(' ').Append(input.name).Append(": ").Append(input.text.Length == 0 && !string.IsNullOrEmpty(input.defaultText) ? "(" + input.defaultText + ")" : input.text).Append('\n');
+				}
+				else if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) && !IsInputLabel(label))
+				{
+					text.Append("  label ").Append(++number).Append(' ').Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
+				}
+			}
+		}
+		if (FCGUI.GetSpinnerEnabled())
+		{
+			text.Append("  (spinner)\n");
+		}
+		return text.ToString();
+	}
+
+	private bool IsInputLabel(UILabel label)
+	{
+		return m_shownInputs.Any(input => input.label == label);
+	}
+
+	private string Type(string[] words)
+	{
+		if (m_shownInputs.Count == 0)
+		{
+			Show();
+		}
+		int index = int.Parse(words[1]) - 1;
+		if (index < 0 || index >= m_shownInputs.Count)
+		{
+			return "no input " + words[1] + "\n";
+		}
+		UIInput input = m_shownInputs[index];
+		input.selected = true;
+		input.text = words.Length > 2 ? words[2] : "";
+		input.selected = false;
+		Settle(0.2f);
+		return "";
+	}
+
+	private string Tap(string[] words)
+	{
+		TransitionPanel panel = ActivePanel;
+		if (panel == null)
+		{
+			return "no panel\n";
+		}
+		string method = words[1];
+		GameObject target = panel.gameObject;
+		if (words.Length > 2)
+		{
+			int index = int.Parse(words[2]) - 1;
+			List<GameObject> candidates = Under(panel.transform).Select(t => t.gameObject).Where(go => HasMethod(go, method)).ToList();
+			if (index < 0 || index >= candidates.Count)
+			{
+				return "no object " + words[2] + " with " + method + " (" + candidates.Count + " found)\n";
+			}
+			target = candidates[index];
+		}
+		else if (!HasMethod(target, method))
+		{
+			return panel.GetType().Name + " has no " + method + "\n";
+		}
+		target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
+		Settle(0.5f);
+		return "";
+	}
+
+	private static bool HasMethod(GameObject go, string method)
+	{
+		return go.GetComponents<Component>().Any(c => c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null);
+	}
+
+	private static IEnumerable<Transform> Under(Transform root)
+	{
+		if (!root.gameObject.active)
+		{
+			yield break;
+		}
+		yield return root;
+		for (int i = 0; i < root.childCount; ++i)
+		{
+			foreach (Transform t in Under(root.GetChild(i)))
+			{
+				yield return t;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Runs frames for the given game time.
+	/// </summary>
+	public void Advance(float seconds)
+	{
+		float end = Time.time + seconds;
+		while (Time.time < end && !Quit)
+		{
+			Step();
+		}
+	}
+
+	/// <summary>
+	/// Runs at least minimum seconds of frames, then until no request, transition or spinner is pending.
+	/// </summary>
+	public void Settle(float minimum)
+	{
+		float start = Time.time;
+		while (Time.time - start < SETTLE_LIMIT)
+		{
+			bool busy = EngineHost.RequestsInFlight > 0 || FCGUI.GetSpinnerEnabled() || FCGUI.GetModalEnabled();
+			if (!busy && Time.time - start >= minimum)
+			{
+				// Two more frames let callbacks that wait a frame run.
+				Step();
+				Step();
+				if (EngineHost.RequestsInFlight == 0 && !FCGUI.GetSpinnerEnabled() && !FCGUI.GetModalEnabled())
+				{
+					return;
+				}
+			}
+			Step();
+		}
+	}
+
+	private void Step()
+	{
+		if (EngineHost.RequestsInFlight > 0)
+		{
+			// Real time while a request is in flight.
+			Stopwatch watch = Stopwatch.StartNew();
+			Thread.Sleep(5);
+			EngineHost.Frame((float)watch.Elapsed.TotalSeconds);
+		}
+		else
+		{
+			EngineHost.Frame(FRAME);
+		}
+	}
+}

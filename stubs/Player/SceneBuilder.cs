@@ -1,0 +1,287 @@
+// Stand-in for the Unity player's scene loading (Unity and the game's scene file are not here): builds the
+// game's one scene from SceneController by the public fields of its scripts. Panels and the objects a
+// scene has once are one shared object per type; every other field of a component type gets a new child
+// of the object that holds the field. Prefabs, fields typed by a base class, arrays and text assets are
+// set by name from the short tables below. Used by the player program and by the tests.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public class SceneBuilder
+{
+	// Prefab fields: the components on each prefab's root.
+	private static readonly Dictionary<string, Type[]> s_prefabs = new Dictionary<string, Type[]>
+	{
+		{ "m_categoryWidgetPrefab", new[] { typeof(CategoryWidget), typeof(LayoutItem), typeof(BoxCollider) } },
+		{ "m_challengeWidgetPrefab", new[] { typeof(ChallengeWidget), typeof(LayoutItem), typeof(BoxCollider) } },
+		{ "m_scoreWidgetPrefab", new[] { typeof(ScoreWidget), typeof(LayoutItem), typeof(BoxCollider) } },
+		{ "m_gameListButtonPrefab", new[] { typeof(GameListButton), typeof(GameListEntry), typeof(UIButton), typeof(UIForwardEvents), typeof(BoxCollider) } },
+		{ "m_emptySpritePrefab", new[] { typeof(UISlicedSprite) } },
+		{ "m_rectangularBackgroundPrefab", new[] { typeof(UISlicedSprite) } },
+		{ "m_roundedBackgroundPrefab", new[] { typeof(UISlicedSprite) } },
+		{ "m_chatTimePrefab", new[] { typeof(ChatTimeWidget) } },
+		{ "m_chatNamePrefab", new[] { typeof(ChatNameWidget) } },
+		{ "m_chatMessagePrefab", new[] { typeof(ChatMessageWidget) } },
+		{ "m_tilePrefab", new[] { typeof(UILabel) } },
+		{ "m_iapShopItemButtonPrefab", new[] { typeof(IAPShopItemButton), typeof(BoxCollider) } },
+		{ "m_facebookFriendButtonPrefab", new[] { typeof(FacebookFriendButton), typeof(BoxCollider) } },
+		{ "m_gameDataFactoryPrefab", new[] { typeof(WKGameDataFactory) } },
+	};
+
+	// Fields (by name) or scripts (by type name) whose object also carries other components that the scripts
+	// get from it.
+	private static readonly Dictionary<string, Type[]> s_companions = new Dictionary<string, Type[]>
+	{
+		{ "m_scrollBar", new[] { typeof(ScrollBarPositioning) } },
+		{ "m_uiPanel", new[] { typeof(UIDraggablePanel) } },
+		{ "m_messagePanel", new[] { typeof(UIDraggablePanel), typeof(ClipPositioning) } },
+		{ "m_headerWidget", new[] { typeof(LayoutItem) } },
+		{ "m_sharingWidget", new[] { typeof(LayoutItem) } },
+		{ "m_timeBonusWidget", new[] { typeof(LayoutItem) } },
+		{ "m_startGameButton", new[] { typeof(LayoutItem) } },
+		{ "m_howToPlayButton", new[] { typeof(LayoutItem) } },
+		{ "m_submitButton", new[] { typeof(PixelPerfectWrapper) } },
+		{ "m_gameTimer", new[] { typeof(FCAnchor) } },
+		{ "m_timeBoostButton", new[] { typeof(FCAnchor) } },
+		{ "m_chatInput", new[] { typeof(ChatInputField) } },
+		{ "m_acceptButton", new[] { typeof(UIForwardEvents) } },
+		{ "m_rejectButton", new[] { typeof(UIForwardEvents) } },
+		{ "m_challengeButton", new[] { typeof(UIForwardEvents) } },
+		{ "m_categoryBackgroundSprite", new[] { typeof(UIForwardEvents) } },
+		{ "m_challengeInputBackgroundSprite", new[] { typeof(UIForwardEvents) } },
+		{ "m_challengeResponseBackgroundSprite", new[] { typeof(UIForwardEvents) } },
+		{ "m_background", new[] { typeof(UISlicedSprite) } },
+		{ "m_answerInput", new[] { typeof(CategoryWidgetInput) } },
+		{ "RoundButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
+		{ "GameList", new[] { typeof(LayoutItem) } },
+		{ "CategoryPackButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
+	};
+
+	// Fields typed by a base class or GameObject that name a shared object.
+	private static readonly Dictionary<string, Type> s_links = new Dictionary<string, Type>
+	{
+		{ "m_incorrectAuthTokenPanel", typeof(IncorrectAuthTokenPanel) },
+		{ "m_startGameByEmailPanel", typeof(StartGameByEmailPanel) },
+		{ "m_startGameByUsernamePanel", typeof(StartGameByUsernamePanel) },
+		{ "m_confirmFacebookGamePanel", typeof(ConfirmFacebookGamePanel) },
+		{ "m_rematchPanel", typeof(RematchPanel) },
+	};
+
+	// Arrays of components: how many children each gets.
+	private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
+	{
+		{ "m_roundButtons", 3 },
+		{ "m_buttons", 6 },
+	};
+
+	// GameObject fields that name the object holding them (events forwarded to the panel itself).
+	private static readonly HashSet<string> s_self = new HashSet<string> { "m_buttonForwardEventsTarget" };
+
+	// The scene's singletons, made whether or not a field names them (found by tag or by their own Awake).
+	private static readonly Type[] s_singletons =
+	{
+		typeof(SocialCoreManager), typeof(FCFacebookManager), typeof(PushManager), typeof(AdManager),
+		typeof(CategoricalPurchaseManager),
+	};
+
+	private const int MAX_DEPTH = 8;
+
+	private readonly Dictionary<Type, Component> m_shared = new Dictionary<Type, Component>();
+	private readonly List<Component> m_sharedOrder = new List<Component>();
+	private GameObject m_root;
+
+	public SceneController SceneController { get; private set; }
+	public SocialCoreManager SocialCoreManager { get { return (SocialCoreManager)m_shared[typeof(SocialCoreManager)]; } }
+	public TransitionManager TransitionManager { get { return (TransitionManager)Shared(typeof(TransitionManager)); } }
+
+	/// <summary>
+	/// Builds the scene (inactive), sets the server root, then wakes it: the tagged managers first, then the
+	/// other objects; panels stay inactive until the TransitionManager shows them.
+	/// </summary>
+	public void Build(string serverRoot)
+	{
+		m_root = new GameObject("UI Root");
+		m_root.active = false;
+
+		foreach (Type singleton in s_singletons)
+		{
+			Shared(singleton);
+		}
+		SceneController = (SceneController)Shared(typeof(SceneController));
+
+		m_shared[typeof(SocialCoreManager)].gameObject.tag = "SocialCoreManager";
+		m_shared[typeof(FCFacebookManager)].gameObject.tag = "FCFacebookManager";
+		if (!string.IsNullOrEmpty(serverRoot))
+		{
+			SocialCoreManager.m_serverRoot = serverRoot;
+		}
+
+		m_root.active = true;
+		foreach (Component component in new List<Component>(m_sharedOrder))
+		{
+			if (!(component is TransitionPanel) && !(component is SceneController))
+			{
+				component.gameObject.SetActiveRecursively(true);
+			}
+		}
+		SceneController.gameObject.SetActiveRecursively(true);
+	}
+
+	public Component Shared(Type type)
+	{
+		Component component;
+		if (m_shared.TryGetValue(type, out component))
+		{
+			return component;
+		}
+		GameObject go = new GameObject(type.Name);
+		go.active = false;
+		go.transform.parent = m_root.transform;
+		component = go.AddComponent(type);
+		m_shared[type] = component;
+		m_sharedOrder.Add(component);
+		Fill(component, false, 0);
+		return component;
+	}
+
+	private static bool IsShared(Type type)
+	{
+		return (typeof(TransitionPanel).IsAssignableFrom(type) && type != typeof(TransitionPanel))
+			|| type == typeof(TransitionManager) || type == typeof(HeaderPanel) || type == typeof(SceneController)
+			|| type == typeof(ResolutionSetup) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
+	}
+
+	private void Fill(Component component, bool inPrefab, int depth)
+	{
+		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (field.IsInitOnly || field.GetValue(component) != null && !field.FieldType.IsArray)
+			{
+				continue;
+			}
+			object value = ValueFor(component, field, inPrefab, depth);
+			if (value != null)
+			{
+				field.SetValue(component, value);
+			}
+		}
+		// An input shows its text in the label named after it (m_answerInput, m_answerInputLabel).
+		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			FieldInfo labelField = component.GetType().GetField(field.Name + "Label");
+			UIInput input = field.GetValue(component) as UIInput;
+			if (input != null && labelField != null && labelField.FieldType == typeof(UILabel))
+			{
+				input.label = (UILabel)labelField.GetValue(component);
+			}
+		}
+	}
+
+	private object ValueFor(Component holder, FieldInfo field, bool inPrefab, int depth)
+	{
+		Type type = field.FieldType;
+		string name = field.Name;
+
+		if (type == typeof(TextAsset))
+		{
+			// The scripts' hidden API key assets: placeholder text (the server stand-in accepts any).
+			return new TextAsset(name);
+		}
+		if (s_self.Contains(name))
+		{
+			return holder.gameObject;
+		}
+		Type linked;
+		if (s_links.TryGetValue(name, out linked))
+		{
+			if (inPrefab)
+			{
+				return null;
+			}
+			Component shared = Shared(linked);
+			return type == typeof(GameObject) ? (object)shared.gameObject : shared;
+		}
+		if (type == typeof(Transform) && name.EndsWith("Prefab"))
+		{
+			Type[] components;
+			return s_prefabs.TryGetValue(name, out components) ? MakePrefab(name, components, depth) : null;
+		}
+		if (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType()))
+		{
+			int count;
+			if (!s_arrays.TryGetValue(name, out count) || depth >= MAX_DEPTH)
+			{
+				return null;
+			}
+			Array array = Array.CreateInstance(type.GetElementType(), count);
+			for (int i = 0; i < count; ++i)
+			{
+				array.SetValue(Child(holder, name + i, type.GetElementType(), inPrefab, depth), i);
+			}
+			return array;
+		}
+		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+		{
+			return null;
+		}
+		if (IsShared(type))
+		{
+			return inPrefab ? null : Shared(type);
+		}
+		if (type == typeof(TransitionPanel) || type.IsAbstract || depth >= MAX_DEPTH)
+		{
+			return null;
+		}
+		// A script on the same object, or a game script on an object above, is the one meant.
+		Component near = holder.GetComponent(type);
+		for (Transform up = holder.transform.parent; near == null && up != null && type.Assembly == typeof(SceneController).Assembly; up = up.parent)
+		{
+			near = up.GetComponent(type);
+		}
+		if (near != null && near != holder)
+		{
+			return near;
+		}
+		return Child(holder, name, type, inPrefab, depth);
+	}
+
+	private object Child(Component holder, string name, Type type, bool inPrefab, int depth)
+	{
+		GameObject child = inPrefab ? EngineHost.NewPrefab(name, holder.gameObject) : new GameObject(name);
+		if (!inPrefab)
+		{
+			child.active = false;
+			child.transform.parent = holder.transform;
+		}
+		if (type == typeof(GameObject))
+		{
+			return child;
+		}
+		if (type == typeof(Transform))
+		{
+			return child.transform;
+		}
+		Component component = child.AddComponent(type);
+		Type[] companions;
+		if (s_companions.TryGetValue(name, out companions) || s_companions.TryGetValue(type.Name, out companions))
+		{
+			foreach (Type companion in companions)
+			{
+				Fill(child.AddComponent(companion), inPrefab, depth + 1);
+			}
+		}
+		Fill(component, inPrefab, depth + 1);
+		return component;
+	}
+
+	private Transform MakePrefab(string name, Type[] components, int depth)
+	{
+		GameObject prefab = EngineHost.NewPrefab(name);
+		foreach (Type type in components)
+		{
+			Fill(prefab.AddComponent(type), true, depth + 1);
+		}
+		return prefab.transform;
+	}
+}

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
 // and takes typed commands in place of touches and the screen:
 //   show               the active panel, then its active labels and inputs, numbered, and the spinner state
-//   type N TEXT        TEXT into input N (of the last show), then deselect it as a tap elsewhere would
+//   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
 //                      that has METHOD
 //   wait SECONDS       let the game run
@@ -124,10 +124,7 @@ public class PlayerSession
 
 	private string Type(string[] words)
 	{
-		if (m_shownInputs.Count == 0)
-		{
-			Show();
-		}
+		Show();
 		int index = int.Parse(words[1]) - 1;
 		if (index < 0 || index >= m_shownInputs.Count)
 		{

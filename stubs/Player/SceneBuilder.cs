@@ -234,7 +234,7 @@ public class SceneBuilder
 			return null;
 		}
 		// A script on the same object, or a game script on an object above, is the one meant.
-		Component near = holder.GetComponent(type);
+		Component near = type == typeof(Transform) || type == typeof(GameObject) ? null : holder.GetComponent(type);
 		for (Transform up = holder.transform.parent; near == null && up != null && type.Assembly == typeof(SceneController).Assembly; up = up.parent)
 		{
 			near = up.GetComponent(type);

@@ -216,7 +216,7 @@ namespace GameServer
             if (actor != index) return Waiting;
             int current = g.Players[index].Status;
             // An invitee who has not played yet is Invited (their "your turn"), not TakingTurn.
-            return index > 0 && (current == WaitingToInvite || current == Invited) ? Invited : TakingTurn;
+            return index > 0 && current == WaitingToInvite ? Invited : TakingTurn;
         }
 
         void DealRound(Game g)

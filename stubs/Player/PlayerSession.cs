@@ -161,6 +161,12 @@ public class PlayerSession
 		{
 			return panel.GetType().Name + " has no " + method + "\n";
 		}
+		if (method == "OnClick")
+		{
+			// NGUI sends a touch as press, release, then click.
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		}
 		target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
 		Settle(0.5f);
 		return "";

@@ -55,6 +55,7 @@ public class SceneBuilder
 		{ "m_answerInput", new[] { typeof(CategoryWidgetInput) } },
 		{ "RoundButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
 		{ "GameList", new[] { typeof(LayoutItem) } },
+		{ "ScoreHeaderWidget", new[] { typeof(LayoutItem) } },
 		{ "CategoryPackButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
 	};
 
@@ -68,11 +69,24 @@ public class SceneBuilder
 		{ "m_rematchPanel", typeof(RematchPanel) },
 	};
 
+	// Fields that name the object another panel's field of the same name holds (one timer for the answer panels).
+	private static readonly Dictionary<string, Type> s_owned = new Dictionary<string, Type>
+	{
+		{ "m_gameTimer", typeof(AnswerPanel) },
+	};
+
+	// Labels whose text the scene sets (script.field).
+	private static readonly Dictionary<string, string> s_texts = new Dictionary<string, string>
+	{
+		{ "TimesUpWidget.m_label", "Time's up!" },
+	};
+
 	// Arrays of components: how many children each gets.
 	private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
 	{
 		{ "m_roundButtons", 3 },
 		{ "m_buttons", 6 },
+		{ "m_widgetsToEnable", 0 },
 	};
 
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).
@@ -149,7 +163,7 @@ public class SceneBuilder
 	{
 		return (typeof(TransitionPanel).IsAssignableFrom(type) && type != typeof(TransitionPanel))
 			|| type == typeof(TransitionManager) || type == typeof(HeaderPanel) || type == typeof(SceneController)
-			|| type == typeof(ResolutionSetup) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
+			|| type == typeof(ResolutionSetup) || type == typeof(ScreenshotCreator) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
 	}
 
 	private void Fill(Component component, bool inPrefab, int depth)
@@ -202,6 +216,17 @@ public class SceneBuilder
 			Component shared = Shared(linked);
 			return type == typeof(GameObject) ? (object)shared.gameObject : shared;
 		}
+		Type owner;
+		if (s_owned.TryGetValue(name, out owner) && holder.GetType() != owner && !inPrefab)
+		{
+			Component shared = Shared(owner);
+			FieldInfo ownerField = owner.GetField(name);
+			if (ownerField.GetValue(shared) == null)
+			{
+				ownerField.SetValue(shared, ValueFor(shared, ownerField, false, 0));
+			}
+			return ownerField.GetValue(shared);
+		}
 		if (type == typeof(Transform) && name.EndsWith("Prefab"))
 		{
 			Type[] components;
@@ -220,6 +245,11 @@ public class SceneBuilder
 				array.SetValue(Child(holder, name + i, type.GetElementType(), inPrefab, depth), i);
 			}
 			return array;
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			// Unity serializes a public list the scene leaves unset as an empty list.
+			return Activator.CreateInstance(type);
 		}
 		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
 		{
@@ -258,11 +288,7 @@ public class SceneBuilder
 		{
 			return child;
 		}
-		if (type == typeof(Transform))
-		{
-			return child.transform;
-		}
-		Component component = child.AddComponent(type);
+		Component component = type == typeof(Transform) ? null : child.AddComponent(type);
 		Type[] companions;
 		if (s_companions.TryGetValue(name, out companions) || s_companions.TryGetValue(type.Name, out companions))
 		{
@@ -271,7 +297,16 @@ public class SceneBuilder
 				Fill(child.AddComponent(companion), inPrefab, depth + 1);
 			}
 		}
+		if (component == null)
+		{
+			return child.transform;
+		}
 		Fill(component, inPrefab, depth + 1);
+		string text;
+		if (component is UILabel && s_texts.TryGetValue(holder.GetType().Name + "." + name, out text))
+		{
+			((UILabel)component).text = text;
+		}
 		return component;
 	}
 

@@ -14,6 +14,12 @@ public class TimesUpWidget : MonoBehaviour
     public Color m_defaultBackgroundColor;
     public SpringPosition m_springPosition;
     
+    // Leaving the panel stops the show and hide coroutines, so the widget is no longer showing.
+    private void OnDisable()
+    {
+        m_isShowing = false;
+    }
+
     /// <summary>
     /// Ignored while already showing. StopAllCoroutines cancels any fade-out still running from
     /// Hide.

@@ -20,16 +20,16 @@ public class WKPendingAction {
     }
 
     public string ToSerializedString() {
-        // For example, "g1|7|2|data|0". Neither the game id nor the action data may contain a
-        // pipe.
+        // For example, "g1|7|2|data|0". The game id may not contain a pipe; the action data may.
         return this.m_gameId + "|" + this.m_turnId + "|" + this.m_actionType + "|" + this.m_actionData + "|" + this.m_usedTokens;
     }
 
     public static WKPendingAction CreateFromString(string actionStr) {
-        // The limit of 5 puts everything after the fourth pipe into the last part. A pipe inside
-        // the data shifts the token count into a non-number and returns null.
-        string[] components = actionStr.Split(new char[] { '|' }, 5);
-        if (components.Length != 5) {
+        // The data runs from the third pipe to the last one, so a pipe inside the data (an answer
+        // or a message) stays in it.
+        string[] components = actionStr.Split(new char[] { '|' }, 4);
+        int lastPipe = (components.Length != 4) ? -1 : components[3].LastIndexOf('|');
+        if (lastPipe < 0) {
             return null;
         }
         int turnId;
@@ -41,10 +41,10 @@ public class WKPendingAction {
             return null;
         }
         int usedTokens;
-        if (!int.TryParse(components[4], out usedTokens)) {
+        if (!int.TryParse(components[3].Substring(lastPipe + 1), out usedTokens)) {
             return null;
         }
-        return new WKPendingAction(components[0], turnId, actionType, components[3], usedTokens);
+        return new WKPendingAction(components[0], turnId, actionType, components[3].Substring(0, lastPipe), usedTokens);
     }
 
 }

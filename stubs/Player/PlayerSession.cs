@@ -161,6 +161,15 @@ public class PlayerSession
 		{
 			return panel.GetType().Name + " has no " + method + "\n";
 		}
+		// NGUI gets no touch on a button that is not enabled: a row's own button, or the panel's m_nameButton
+		// field for its OnNameButtonClicked handler.
+		FieldInfo field = method.StartsWith("On") && method.EndsWith("Clicked") && method.Length > 9
+			? panel.GetType().GetField("m_" + char.ToLower(method[2]) + method.Substring(3, method.Length - 10)) : null;
+		UIButton button = words.Length > 2 ? target.GetComponent<UIButton>() : field == null ? null : field.GetValue(panel) as UIButton;
+		if (button != null && !button.isEnabled)
+		{
+			return method + ": the button is not enabled\n";
+		}
 		if (method == "OnClick")
 		{
 			// NGUI sends a touch as press, release, then click.

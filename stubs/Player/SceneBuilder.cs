@@ -81,6 +81,12 @@ public class SceneBuilder
 		{ "TimesUpWidget.m_label", "Time's up!" },
 	};
 
+	// Fields whose object sits under the object of another field of the same script (a button's label).
+	private static readonly Dictionary<string, string> s_under = new Dictionary<string, string>
+	{
+		{ "m_playButtonLabel", "m_playButton" },
+	};
+
 	// Arrays of components: how many children each gets.
 	private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
 	{
@@ -282,7 +288,9 @@ public class SceneBuilder
 		if (!inPrefab)
 		{
 			child.active = false;
-			child.transform.parent = holder.transform;
+			string above;
+			child.transform.parent = s_under.TryGetValue(name, out above)
+				? ((Component)holder.GetType().GetField(above).GetValue(holder)).transform : holder.transform;
 		}
 		if (type == typeof(GameObject))
 		{

@@ -54,6 +54,12 @@ public sealed class TestPlayer
 		}
 	}
 
+	/// <summary>The panel on screen (the player's scene object).</summary>
+	public object ActivePanel
+	{
+		get { return m_session.GetType().GetProperty("ActivePanel").GetValue(m_session); }
+	}
+
 	/// <summary>Signs up a new e-mail account and lands on the game list.</summary>
 	public TestPlayer SignUp(string email, string username = null)
 	{

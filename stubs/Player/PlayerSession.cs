@@ -3,7 +3,7 @@
 //   show               the active panel, then its active labels and inputs, numbered, and the spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
-//                      that has METHOD
+//                      that has METHOD (not when its button is not enabled; OnClick comes after a press and release)
 //   wait SECONDS       let the game run
 //   pause / resume     the application goes to the background and back
 //   quit

@@ -24,7 +24,7 @@ public class SceneBuilder
 		{ "m_chatNamePrefab", new[] { typeof(ChatNameWidget) } },
 		{ "m_chatMessagePrefab", new[] { typeof(ChatMessageWidget) } },
 		{ "m_tilePrefab", new[] { typeof(UILabel) } },
-		{ "m_iapShopItemButtonPrefab", new[] { typeof(IAPShopItemButton), typeof(BoxCollider) } },
+		{ "m_iapShopItemButtonPrefab", new[] { typeof(IAPShopItemButton), typeof(LayoutItem), typeof(BoxCollider) } },
 		{ "m_facebookFriendButtonPrefab", new[] { typeof(FacebookFriendButton), typeof(BoxCollider) } },
 		{ "m_gameDataFactoryPrefab", new[] { typeof(WKGameDataFactory) } },
 	};
@@ -109,6 +109,19 @@ public class SceneBuilder
 			Shared(singleton);
 		}
 		SceneController = (SceneController)Shared(typeof(SceneController));
+
+		// Scripts only the scene file places: the token count on the shop and tokens screens, the remove-ads
+		// button's caption, and the shop's category packs 1..5 (the server stand-in's, 50 tokens each).
+		Child(Shared(typeof(ShopPanel)), "m_tokenCount", typeof(TokenCount), false, 1);
+		((UILabel)Child(((ShopPanel)Shared(typeof(ShopPanel))).m_removeAdsButton, "m_removeAdsLabel", typeof(UILabel), false, 1)).text = "remove ads";
+		Child(Shared(typeof(IAPShopPanel)), "m_tokenCount", typeof(TokenCount), false, 1);
+		for (int i = 1; i <= 5; ++i)
+		{
+			CategoryPackButton pack = (CategoryPackButton)Child(Shared(typeof(ShopPanel)), "m_categoryPack" + i, typeof(CategoryPackButton), false, 1);
+			pack.m_itemId = i;
+			pack.m_cost = 50;
+			pack.m_name = "Pack " + i;
+		}
 
 		m_shared[typeof(SocialCoreManager)].gameObject.tag = "SocialCoreManager";
 		m_shared[typeof(FCFacebookManager)].gameObject.tag = "FCFacebookManager";
@@ -217,7 +230,14 @@ public class SceneBuilder
 			Array array = Array.CreateInstance(type.GetElementType(), count);
 			for (int i = 0; i < count; ++i)
 			{
-				array.SetValue(Child(holder, name + i, type.GetElementType(), inPrefab, depth), i);
+				object element = Child(holder, name + i, type.GetElementType(), inPrefab, depth);
+				array.SetValue(element, i);
+				// Rows with an item id are the category packs in order (0 = everyone's).
+				FieldInfo itemId = type.GetElementType().GetField("m_itemId");
+				if (itemId != null)
+				{
+					itemId.SetValue(element, i);
+				}
 			}
 			return array;
 		}

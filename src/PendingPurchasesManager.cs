@@ -37,45 +37,24 @@ public class PendingPurchasesManager : MonoBehaviour
 
 	#endregion
 
-	#region MonoBehaviour Methods
-
-	private void Start()
-	{
-		// Purchases left over from the last session go out again.
-		SendPendingRequests();
-	}
-
-	#endregion
-
 	#region Public Methods
 
 	/// <summary>
-	/// Queues a purchase and saves the queue. The store hands over every purchase it still holds
-	/// each time it re-reads its inventory, so a purchase already queued is not queued again.
+	/// Queues a purchase and saves the queue.
 	/// </summary>
 	public void AddPurchase(string userId, string data, string signature)
 	{
 		LoadPendingPurchases();
 
-		PendingPurchase purchase = new PendingPurchase(userId, data, signature);
-		for (int i = 0, count = m_pendingPurchases.Count; i < count; ++i)
-		{
-			PendingPurchase queued = m_pendingPurchases[i];
-			if (queued.m_data == purchase.m_data && queued.m_signature == purchase.m_signature)
-			{
-				return;
-			}
-		}
-
-		m_pendingPurchases.Add(purchase);
+		m_pendingPurchases.Add(new PendingPurchase(userId, data, signature));
 		SavePendingPurchases();
 	}
 
 	/// <summary>
 	/// Sends the oldest queued purchase to the server, and each next one as the one before is
-	/// answered. Does nothing while a request is in flight. A purchase the server answered is taken
-	/// off the queue; when the server cannot be reached the queue stays as it is and sending stops
-	/// until the next call.
+	/// credited. Does nothing while a request is in flight. A purchase the server credited is taken
+	/// off the queue; on any other answer (no connection, for one) the queue stays as it is and
+	/// sending stops until the next call.
 	/// </summary>
 	public void SendPendingRequests()
 	{
@@ -103,42 +82,18 @@ public class PendingPurchasesManager : MonoBehaviour
 
 	private void OnAddPurchasedTokensResponse(SocialCoreStatus status, int numTokens, string signature)
 	{
-		PendingPurchase sentPurchase = m_requestInFlight;
 		m_requestInFlight = null;
 
-		if (IsServerUnreachable(status))
+		if (SocialCoreStatus.Success != status)
 		{
 			FCUtility.Log("PendingPurchasesManager: purchase kept for later, status " + status);
 			return;
 		}
 
-		if (SocialCoreStatus.Success == status)
-		{
-			// The server echoes the signature of the purchase it credited.
-			PendingPurchase creditedPurchase = FindPurchase(signature);
-			RemovePurchase((null != creditedPurchase) ? creditedPurchase : sentPurchase);
-		}
-		else
-		{
-			// Refused by the server (for example an invalid signature): sending it again would be
-			// refused again and hold up the purchases behind it. The store still holds the purchase
-			// and hands it over again when it next re-reads its inventory.
-			FCUtility.Log("PendingPurchasesManager: purchase refused by the server, status " + status);
-			RemovePurchase(sentPurchase);
-		}
+		// The server echoes the signature of the purchase it credited.
+		RemovePurchase(FindPurchase(signature));
 
 		SendPendingRequests();
-	}
-
-	/// <summary>
-	/// No answer from the server (timeout, no connection, HTTP failure) or a passing server error.
-	/// </summary>
-	private static bool IsServerUnreachable(SocialCoreStatus status)
-	{
-		return SocialCoreStatus.RequestTimedOut == status
-			|| SocialCoreStatus.UnableToConnect == status
-			|| SocialCoreStatus.UnknownError == status
-			|| SocialCoreStatus.UnknownServerError == status;
 	}
 
 	private PendingPurchase FindPurchase(string signature)

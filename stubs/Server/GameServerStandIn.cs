@@ -65,6 +65,7 @@ namespace GameServer
         readonly List<string> m_passwordResets = new List<string>();
         readonly List<string> m_suggestedCategories = new List<string>();
         readonly HashSet<string> m_tokenOrders = new HashSet<string>();
+        readonly List<string> m_tokenOrderRequests = new List<string>();
         readonly HashSet<string> m_adFreeOrders = new HashSet<string>();
         int m_nextUserId = 1001;
         HttpListener m_listener;
@@ -89,6 +90,8 @@ namespace GameServer
         public IReadOnlyList<string> SuggestedCategories { get { lock (m_lock) return m_suggestedCategories.ToList(); } }
         /// <summary>Order ids of remove-ads purchases received (each once).</summary>
         public IReadOnlyCollection<string> AdFreeOrders { get { lock (m_lock) return m_adFreeOrders.ToList(); } }
+        /// <summary>Order ids of the addpurchasedtokens requests, in the order they came (repeats too).</summary>
+        public IReadOnlyList<string> TokenOrderRequests { get { lock (m_lock) return m_tokenOrderRequests.ToList(); } }
 
         // ---- listener ----
         /// <summary>Starts serving on 127.0.0.1:port; 0 picks a free port. Returns the port.</summary>
@@ -482,6 +485,7 @@ namespace GameServer
             User user = UserById(f["userId"]);
             if (user == null) return Status(UserNotFound);
             if (!ReadOrder(f["data"], out string productId, out string orderId)) return Status(InvalidRequest);
+            m_tokenOrderRequests.Add(orderId);
             int tokens = TokensForProduct(productId);
             if (tokens <= 0) return Status(ItemNotFound);
             if (m_tokenOrders.Add(orderId)) user.Tokens += tokens;   // each order counts once

@@ -54,6 +54,16 @@ public sealed class TestPlayer
 		}
 	}
 
+	/// <summary>Calls a static method, or reads a static property, of a type in this player's context: the
+	/// stand-ins' test hooks, e.g. Static("GoogleIAB", "TestMakeNextPurchaseSucceed").</summary>
+	public object Static(string typeName, string member)
+	{
+		Type type = Game.GetType(typeName)
+			?? AssemblyLoadContext.GetLoadContext(Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType(typeName);
+		PropertyInfo property = type.GetProperty(member);
+		return property != null ? property.GetValue(null) : type.GetMethod(member).Invoke(null, null);
+	}
+
 	/// <summary>Signs up a new e-mail account and lands on the game list.</summary>
 	public TestPlayer SignUp(string email, string username = null)
 	{

@@ -459,10 +459,13 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>Reads the store's purchase data JSON: product id and order id (or purchase token).</summary>
-        static bool ReadOrder(string data, out string productId, out string orderId)
+        /// <summary>Reads the store's purchase data JSON: product id and order id (or purchase token). The data must
+        /// carry the store's signature (the billing stand-in signs with base64 SHA-256 of the data).</summary>
+        static bool ReadOrder(string data, string signature, out string productId, out string orderId)
         {
             productId = orderId = null;
+            string signed = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(data ?? "")));
+            if (signature != signed) return false;
             try
             {
                 if (!(JToken.Parse(data ?? "") is JObject o)) return false;
@@ -484,7 +487,7 @@ namespace GameServer
         {
             User user = UserById(f["userId"]);
             if (user == null) return Status(UserNotFound);
-            if (!ReadOrder(f["data"], out string productId, out string orderId)) return Status(InvalidRequest);
+            if (!ReadOrder(f["data"], f["signature"], out string productId, out string orderId)) return Status(InvalidRequest);
             m_tokenOrderRequests.Add(orderId);
             int tokens = TokensForProduct(productId);
             if (tokens <= 0) return Status(ItemNotFound);
@@ -494,7 +497,7 @@ namespace GameServer
 
         JObject RemoveAds(NameValueCollection f)
         {
-            if (!ReadOrder(f["data"], out string productId, out string orderId)) return Status(InvalidRequest);
+            if (!ReadOrder(f["data"], f["signature"], out string productId, out string orderId)) return Status(InvalidRequest);
             if (!productId.EndsWith(".removeads", StringComparison.OrdinalIgnoreCase) && productId != "removeads")
                 return Status(ItemNotFound);
             m_adFreeOrders.Add(orderId);

@@ -1,11 +1,13 @@
 // Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
 // and takes typed commands in place of touches and the screen:
-//   show               the active panel, then its active labels and inputs, numbered, and the spinner state
+//   show               the active panel, then its active labels and inputs, numbered, checked boxes, and the
+//                      spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
 //                      that has METHOD
 //   wait SECONDS       let the game run
 //   pause / resume     the application goes to the background and back
+//   push [PAYLOAD]     a push notification arrives
 //   quit
 // After each command the frames run until the screen settles (no request, transition or spinner).
 // Game time runs at real speed while a request is in flight (the scripts time requests with Time.time).
@@ -67,6 +69,11 @@ public class PlayerSession
 				Advance(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
 				Settle(0f);
 				return "";
+			case "push":
+				// A push notification arriving: the plugin hands its payload to the game's push listener.
+				PushManager.GetInstance().gameObject.SendMessage("OnPushNotificationsReceived", words.Length > 1 ? line.Trim().Substring(5) : "");
+				Settle(0.5f);
+				return "";
 			case "pause":
 				EngineHost.Pause(true);
 				return "";
@@ -107,6 +114,10 @@ public class PlayerSession
 				else if (label != null && label.enabled && !string.IsNullOrEmpty(label.text) && !IsInputLabel(label))
 				{
 					text.Append("  label ").Append(++number).Append(' ').Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
+				}
+				else if (widget is UISprite && widget.name.EndsWith("CheckSprite"))
+				{
+					text.Append("  checked ").Append(widget.name).Append('\n');
 				}
 			}
 		}

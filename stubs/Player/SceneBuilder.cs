@@ -75,6 +75,28 @@ public class SceneBuilder
 		{ "m_buttons", 6 },
 	};
 
+	// Panels the scene has as a chain of pages, each naming the next in m_nextPanel (the last names none): how
+	// many pages (the scene's count is not in the scripts).
+	private static readonly Dictionary<Type, int> s_pages = new Dictionary<Type, int> { { typeof(HowToPlayPanel), 3 } };
+
+	// Fields (holder type.field) whose object sits inside the object another field of the holder names, so
+	// that hiding that row hides them.
+	private static readonly Dictionary<string, string> s_within = new Dictionary<string, string>
+	{
+		{ "SettingsPanel.m_facebookLinkCheckSprite", "m_facebookWidgetForEmailAccounts" },
+		{ "SettingsPanel.m_automaticPostingEmailCheckSprite", "m_facebookWidgetForEmailAccountsAutoPost" },
+		{ "SettingsPanel.m_automaticPostingFacebookCheckSprite", "m_facebookWidgetForFacebookAccounts" },
+	};
+
+	// Labels (holder type.field) that sit in a row which pulses once when the panel starts it, then sends the
+	// panel the message named here (the scene sets both on the row).
+	private static readonly Dictionary<string, string> s_pulsedRows = new Dictionary<string, string>
+	{
+		{ "SettingsPanel.m_usernameLabel", "OnUsernamePulsatorFinished" },
+		{ "SettingsPanel.m_emailLabel", "OnEmailPulsatorFinished" },
+		{ "SettingsPanel.m_passwordLabel", "OnPasswordPulsatorFinished" },
+	};
+
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).
 	private static readonly HashSet<string> s_self = new HashSet<string> { "m_buttonForwardEventsTarget" };
 
@@ -87,6 +109,7 @@ public class SceneBuilder
 
 	private const int MAX_DEPTH = 8;
 
+	private readonly Dictionary<Type, int> m_pageCounts = new Dictionary<Type, int>();
 	private readonly Dictionary<Type, Component> m_shared = new Dictionary<Type, Component>();
 	private readonly List<Component> m_sharedOrder = new List<Component>();
 	private GameObject m_root;
@@ -143,6 +166,16 @@ public class SceneBuilder
 		m_sharedOrder.Add(component);
 		Fill(component, false, 0);
 		return component;
+	}
+
+	private Component Page(Type type)
+	{
+		GameObject go = new GameObject(type.Name);
+		go.active = false;
+		go.transform.parent = m_root.transform;
+		Component page = go.AddComponent(type);
+		Fill(page, false, 0);
+		return page;
 	}
 
 	private static bool IsShared(Type type)
@@ -225,6 +258,12 @@ public class SceneBuilder
 		{
 			return null;
 		}
+		int pages;
+		if (name == "m_nextPanel" && type == holder.GetType() && s_pages.TryGetValue(type, out pages))
+		{
+			m_pageCounts[type] = m_pageCounts.TryGetValue(type, out int made) ? made + 1 : 2;
+			return m_pageCounts[type] <= pages ? Page(type) : null;
+		}
 		if (IsShared(type))
 		{
 			return inPrefab ? null : Shared(type);
@@ -242,6 +281,22 @@ public class SceneBuilder
 		if (near != null && near != holder)
 		{
 			return near;
+		}
+		string within;
+		if (s_within.TryGetValue(holder.GetType().Name + "." + name, out within))
+		{
+			return Child((Component)holder.GetType().GetField(within).GetValue(holder), name, type, inPrefab, depth + 1);
+		}
+		string finished;
+		if (s_pulsedRows.TryGetValue(holder.GetType().Name + "." + name, out finished))
+		{
+			Pulsator row = (Pulsator)Child(holder, name + "Row", typeof(Pulsator), inPrefab, depth);
+			row.m_notificationTarget = holder.gameObject;
+			row.m_notificationMessage = finished;
+			row.m_numberOfPulses = 1;
+			row.m_secondsPerPulse = 1f;
+			row.m_maxScale = new Vector3(1.1f, 1.1f, 1f);
+			return Child(row, name, type, inPrefab, depth + 1);
 		}
 		return Child(holder, name, type, inPrefab, depth);
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
 // and takes typed commands in place of touches and the screen:
-//   show               the active panel, then its active labels and inputs, numbered, and the spinner state
+//   show               the active panel, then its active labels and inputs, numbered, the alerts the last
+//                      command raised and the spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
 //                      that has METHOD
@@ -54,6 +55,10 @@ public class PlayerSession
 		if (words.Length == 0)
 		{
 			return "";
+		}
+		if (words[0] != "show")
+		{
+			EtceteraAndroid.Shown.Clear();
 		}
 		switch (words[0])
 		{
@@ -109,6 +114,10 @@ public class PlayerSession
 					text.Append("  label ").Append(++number).Append(' ').Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
 				}
 			}
+		}
+		foreach (string alert in EtceteraAndroid.Shown)
+		{
+			text.Append("  alert: ").Append(alert).Append('\n');
 		}
 		if (FCGUI.GetSpinnerEnabled())
 		{

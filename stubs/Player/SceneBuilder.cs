@@ -25,7 +25,7 @@ public class SceneBuilder
 		{ "m_chatMessagePrefab", new[] { typeof(ChatMessageWidget) } },
 		{ "m_tilePrefab", new[] { typeof(UILabel) } },
 		{ "m_iapShopItemButtonPrefab", new[] { typeof(IAPShopItemButton), typeof(BoxCollider) } },
-		{ "m_facebookFriendButtonPrefab", new[] { typeof(FacebookFriendButton), typeof(BoxCollider) } },
+		{ "m_facebookFriendButtonPrefab", new[] { typeof(FacebookFriendButton), typeof(LayoutItem), typeof(UIForwardEvents), typeof(BoxCollider) } },
 		{ "m_gameDataFactoryPrefab", new[] { typeof(WKGameDataFactory) } },
 	};
 
@@ -73,6 +73,7 @@ public class SceneBuilder
 	{
 		{ "m_roundButtons", 3 },
 		{ "m_buttons", 6 },
+		{ "m_widgetsToEnable", 0 },
 	};
 
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).

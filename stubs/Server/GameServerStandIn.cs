@@ -54,9 +54,12 @@ namespace GameServer
         public int StartingTokens = 10;
         public int PackCost = 50;
         public int MaxActiveGames = 20;
+        /// <summary>The Facebook stand-in's users file (see FacebookStandIn): names Facebook accounts
+        /// after their users; with a file, tokens of users not in it are invalid.</summary>
+        public string FacebookUsersFile = Environment.GetEnvironmentVariable("FACEBOOK_STANDIN_FILE");
         /// <summary>Maps a Facebook access token to the Facebook user id it names; null = invalid token.
-        /// By default the token is the id.</summary>
-        public Func<string, string> FacebookIdForToken = token => string.IsNullOrWhiteSpace(token) ? null : token.Trim();
+        /// By default the token is "fbtoken-" and the id, as the Facebook stand-in makes them.</summary>
+        public Func<string, string> FacebookIdForToken;
 
         // ---- state ----
         readonly object m_lock = new object();
@@ -71,7 +74,7 @@ namespace GameServer
 
         public GameServerStandIn() : this(new Random()) { }
         public GameServerStandIn(int seed) : this(new Random(seed)) { }
-        GameServerStandIn(Random random) { m_random = random; }
+        GameServerStandIn(Random random) { m_random = random; FacebookIdForToken = FacebookIdInToken; }
 
         public int Port { get; private set; }
         /// <summary>The API root the client's server root setting takes, e.g. http://127.0.0.1:PORT/api/1/</summary>
@@ -240,6 +243,21 @@ namespace GameServer
         User UserByUsername(string name) => m_users.FirstOrDefault(u => Same(u.Username, name?.Trim()));
         User UserByFacebookId(string fbId) => fbId == null ? null : m_users.FirstOrDefault(u => u.FacebookId == fbId);
 
+        string FacebookIdInToken(string token)
+        {
+            string id = string.IsNullOrWhiteSpace(token) ? null : Regex.Replace(token.Trim(), "^fbtoken-", "");
+            return id == null || !File.Exists(FacebookUsersFile ?? "") || FacebookName(id) != null ? id : null;
+        }
+
+        /// <summary>The name of a user in the Facebook users file, or null.</summary>
+        string FacebookName(string fbId)
+        {
+            if (FacebookUsersFile == null || !File.Exists(FacebookUsersFile)) return null;
+            var users = JObject.Parse(File.ReadAllText(FacebookUsersFile))["users"] as JArray;
+            var user = users?.FirstOrDefault(u => (string)u["id"] == fbId);
+            return user == null ? null : (string)user["name"] ?? fbId;
+        }
+
         string NewAuthToken(User user)
         {
             string token = Guid.NewGuid().ToString("N");
@@ -301,7 +319,7 @@ namespace GameServer
                 int status = AccountAlreadyExists;
                 if (user == null)
                 {
-                    user = NewUser(AccountFacebook, null, username);
+                    user = NewUser(AccountFacebook, null, username ?? FacebookName(fbId));
                     user.FacebookId = fbId;
                     status = Success;
                 }

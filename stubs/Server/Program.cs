@@ -1,6 +1,7 @@
 // Stand-in for the game's server, run on its own: `dotnet run --project stubs/Server -- PORT` (0 or no
 // PORT = a free port) prints the API root (http://127.0.0.1:PORT/api/1/) and serves until it is killed
-// (Ctrl+C, SIGTERM) or, when its standard input is a pipe, until that pipe closes.
+// (Ctrl+C, SIGTERM) or, when its standard input is a pipe, until that pipe closes. FACEBOOK_STANDIN_FILE names
+// the Facebook stand-in's users file, as for the player (see GameServerStandIn.FacebookUsersFile).
 
 namespace GameServer
 {

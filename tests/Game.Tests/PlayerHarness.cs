@@ -23,15 +23,23 @@ public sealed class TestPlayer
 		}
 	}
 
-	public TestPlayer(string serverRoot, string dataPath = null)
+	/// <param name="beforeStart">Runs before the scene loads, e.g. to set this player's stand-in settings (EngineType).</param>
+	public TestPlayer(string serverRoot, string dataPath = null, Action<TestPlayer> beforeStart = null)
 	{
 		DataPath = dataPath ?? Directory.CreateTempSubdirectory("player").FullName;
 		Context context = new Context();
 		Assembly player = context.LoadFromAssemblyName(new AssemblyName("Player"));
 		Game = context.LoadFromAssemblyName(new AssemblyName("Game"));
+		beforeStart?.Invoke(this);
 		Type sessionType = player.GetType("PlayerSession");
 		m_session = Activator.CreateInstance(sessionType, serverRoot, DataPath);
 		m_run = sessionType.GetMethod("Run");
+	}
+
+	/// <summary>A type of this player's engine stand-in (stubs/Engine), whose statics are this player's own.</summary>
+	public Type EngineType(string name)
+	{
+		return AssemblyLoadContext.GetLoadContext(Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType(name);
 	}
 
 	/// <summary>Runs typed commands; returns the output of the last.</summary>

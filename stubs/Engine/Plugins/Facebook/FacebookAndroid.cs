@@ -30,6 +30,10 @@ public static class FacebookAndroid
 	public static void loginWithReadPermissions(string[] permissions)
 	{
 		string userId = FacebookStandIn.DeviceUserId;
+		if (FacebookStandIn.LoginUnanswered)
+		{
+			return;
+		}
 		PluginEvents.Post(delegate
 		{
 			if (userId == null)
@@ -54,6 +58,10 @@ public static class FacebookAndroid
 
 	public static void reauthorizeWithPublishPermissions(string[] permissions, FacebookSessionDefaultAudience defaultAudience)
 	{
+		if (FacebookStandIn.LoginUnanswered)
+		{
+			return;
+		}
 		PluginEvents.Post(delegate
 		{
 			if (s_sessionUserId == null)

@@ -25,7 +25,8 @@
 //
 // The user signed in on the device is FacebookStandIn.UserId, or else the environment variable
 // FACEBOOK_STANDIN_USER (an id from the file). With neither set, a login fails as cancelled. A session's
-// access token is "fbtoken-<id>".
+// access token is "fbtoken-<id>". With FacebookStandIn.LoginUnanswered set, the login dialog is left open:
+// a login or reauthorization gets no answer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,7 @@ public static class FacebookStandIn
 	// Set by the host or a test; null falls back to the environment variable.
 	public static string UsersFile { get; set; }
 	public static string UserId { get; set; }
+	public static bool LoginUnanswered { get; set; }
 
 	internal class User
 	{

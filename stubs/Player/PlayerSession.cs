@@ -1,6 +1,7 @@
 // Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
 // and takes typed commands in place of touches and the screen:
-//   show               the active panel, then its active labels and inputs, numbered, and the spinner state
+//   show               the active panel, then its active labels and inputs, numbered, game lists, marks
+//                      (sprites that show a state), pulsing objects, and the spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
 //                      that has METHOD
@@ -22,6 +23,10 @@ public class PlayerSession
 {
 	private const float FRAME = 1f / 30f;
 	private const float SETTLE_LIMIT = 60f;
+
+	// Objects that show a state without text, shown by name while active (and their widget enabled): the game
+	// list's unread-chat bubble, a category pack's checkmark and lock.
+	private static readonly HashSet<string> s_marks = new HashSet<string> { "m_chatBubbleSprite", "m_checkmark", "m_lock" };
 
 	private readonly SceneBuilder m_scene = new SceneBuilder();
 	private readonly List<UIInput> m_shownInputs = new List<UIInput>();
@@ -108,6 +113,18 @@ public class PlayerSession
 				{
 					text.Append("  label ").Append(++number).Append(' ').Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
 				}
+				else if (widget is GameList)
+				{
+					text.Append("  list ").Append(widget.name).Append('\n');
+				}
+				else if (widget is Transform && s_marks.Contains(widget.name) && (widget.GetComponent<UIWidget>() == null || widget.GetComponent<UIWidget>().enabled))
+				{
+					text.Append("  mark ").Append(widget.name).Append(" (").Append(Owner(widget.transform).name).Append(")\n");
+				}
+				else if (widget is Pulsator && ((Pulsator)widget).IsPulsating())
+				{
+					text.Append("  pulsing ").Append(widget.transform.parent.name).Append('\n');
+				}
 			}
 		}
 		if (FCGUI.GetSpinnerEnabled())
@@ -115,6 +132,17 @@ public class PlayerSession
 			text.Append("  (spinner)\n");
 		}
 		return text.ToString();
+	}
+
+	// The nearest object above with one of the game's scripts: the row a mark belongs to.
+	private static Transform Owner(Transform mark)
+	{
+		Transform up = mark.parent;
+		while (up.parent != null && !up.GetComponents<MonoBehaviour>().Any(c => c.GetType().Assembly == typeof(TransitionPanel).Assembly))
+		{
+			up = up.parent;
+		}
+		return up;
 	}
 
 	private bool IsInputLabel(UILabel label)
@@ -160,6 +188,12 @@ public class PlayerSession
 		else if (!HasMethod(target, method))
 		{
 			return panel.GetType().Name + " has no " + method + "\n";
+		}
+		if (method == "OnClick")
+		{
+			// NGUI sends a touch as press, release, then click.
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		}
 		target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
 		Settle(0.5f);

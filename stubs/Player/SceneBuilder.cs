@@ -73,6 +73,19 @@ public class SceneBuilder
 	{
 		{ "m_roundButtons", 3 },
 		{ "m_buttons", 6 },
+		{ "m_widgetsToEnable", 0 },
+	};
+
+	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read.
+	private static readonly Dictionary<string, Action<Component>> s_settings = new Dictionary<string, Action<Component>>
+	{
+		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
+	};
+
+	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its box).
+	private static readonly Dictionary<string, string> s_parents = new Dictionary<string, string>
+	{
+		{ "m_checkmark", "m_checkbox" },
 	};
 
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).
@@ -217,7 +230,14 @@ public class SceneBuilder
 			Array array = Array.CreateInstance(type.GetElementType(), count);
 			for (int i = 0; i < count; ++i)
 			{
-				array.SetValue(Child(holder, name + i, type.GetElementType(), inPrefab, depth), i);
+				object element = Child(holder, name + i, type.GetElementType(), inPrefab, depth);
+				array.SetValue(element, i);
+				// Rows with an item id are the category packs in order (0 = everyone's).
+				FieldInfo itemId = type.GetElementType().GetField("m_itemId");
+				if (itemId != null)
+				{
+					itemId.SetValue(element, i);
+				}
 			}
 			return array;
 		}
@@ -253,6 +273,11 @@ public class SceneBuilder
 		{
 			child.active = false;
 			child.transform.parent = holder.transform;
+			string parentField;
+			if (s_parents.TryGetValue(name, out parentField))
+			{
+				child.transform.parent = ((Component)holder.GetType().GetField(parentField).GetValue(holder)).transform;
+			}
 		}
 		if (type == typeof(GameObject))
 		{
@@ -272,6 +297,11 @@ public class SceneBuilder
 			}
 		}
 		Fill(component, inPrefab, depth + 1);
+		Action<Component> setting;
+		if (s_settings.TryGetValue(holder.GetType().Name + "." + name, out setting))
+		{
+			setting(component);
+		}
 		return component;
 	}
 

@@ -55,6 +55,7 @@ public class SceneBuilder
 		{ "m_answerInput", new[] { typeof(CategoryWidgetInput) } },
 		{ "RoundButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
 		{ "GameList", new[] { typeof(LayoutItem) } },
+		{ "ScoreHeaderWidget", new[] { typeof(LayoutItem) } },
 		{ "CategoryPackButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
 	};
 
@@ -66,6 +67,18 @@ public class SceneBuilder
 		{ "m_startGameByUsernamePanel", typeof(StartGameByUsernamePanel) },
 		{ "m_confirmFacebookGamePanel", typeof(ConfirmFacebookGamePanel) },
 		{ "m_rematchPanel", typeof(RematchPanel) },
+	};
+
+	// Fields that name the object another panel's field of the same name holds (one timer for the answer panels).
+	private static readonly Dictionary<string, Type> s_owned = new Dictionary<string, Type>
+	{
+		{ "m_gameTimer", typeof(AnswerPanel) },
+	};
+
+	// Labels whose text the scene sets (script.field).
+	private static readonly Dictionary<string, string> s_texts = new Dictionary<string, string>
+	{
+		{ "TimesUpWidget.m_label", "Time's up!" },
 	};
 
 	// Arrays of components: how many children each gets.
@@ -162,7 +175,7 @@ public class SceneBuilder
 	{
 		return (typeof(TransitionPanel).IsAssignableFrom(type) && type != typeof(TransitionPanel))
 			|| type == typeof(TransitionManager) || type == typeof(HeaderPanel) || type == typeof(SceneController)
-			|| type == typeof(ResolutionSetup) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
+			|| type == typeof(ResolutionSetup) || type == typeof(ScreenshotCreator) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
 	}
 
 	private void Fill(Component component, bool inPrefab, int depth)
@@ -215,6 +228,17 @@ public class SceneBuilder
 			Component shared = Shared(linked);
 			return type == typeof(GameObject) ? (object)shared.gameObject : shared;
 		}
+		Type owner;
+		if (s_owned.TryGetValue(name, out owner) && holder.GetType() != owner && !inPrefab)
+		{
+			Component shared = Shared(owner);
+			FieldInfo ownerField = owner.GetField(name);
+			if (ownerField.GetValue(shared) == null)
+			{
+				ownerField.SetValue(shared, ValueFor(shared, ownerField, false, 0));
+			}
+			return ownerField.GetValue(shared);
+		}
 		if (type == typeof(Transform) && name.EndsWith("Prefab"))
 		{
 			Type[] components;
@@ -240,6 +264,11 @@ public class SceneBuilder
 				}
 			}
 			return array;
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			// Unity serializes a public list the scene leaves unset as an empty list.
+			return Activator.CreateInstance(type);
 		}
 		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
 		{
@@ -283,11 +312,7 @@ public class SceneBuilder
 		{
 			return child;
 		}
-		if (type == typeof(Transform))
-		{
-			return child.transform;
-		}
-		Component component = child.AddComponent(type);
+		Component component = type == typeof(Transform) ? null : child.AddComponent(type);
 		Type[] companions;
 		if (s_companions.TryGetValue(name, out companions) || s_companions.TryGetValue(type.Name, out companions))
 		{
@@ -296,11 +321,20 @@ public class SceneBuilder
 				Fill(child.AddComponent(companion), inPrefab, depth + 1);
 			}
 		}
+		if (component == null)
+		{
+			return child.transform;
+		}
 		Fill(component, inPrefab, depth + 1);
 		Action<Component> setting;
 		if (s_settings.TryGetValue(holder.GetType().Name + "." + name, out setting))
 		{
 			setting(component);
+		}
+		string text;
+		if (component is UILabel && s_texts.TryGetValue(holder.GetType().Name + "." + name, out text))
+		{
+			((UILabel)component).text = text;
 		}
 		return component;
 	}

@@ -65,8 +65,8 @@ public class StartGameByEmailPanel : TransitionPanel
             return;
         }
         // Comparison is case-insensitive, so inviting your own address under any casing leads to
-        // the self-game panel.
-        if (text.ToLower().Trim().Equals(SocialCoreManager.GetInstance().GetLoggedInEmailAddress().ToLower()))
+        // the self-game panel. An account without an address (Facebook) never matches.
+        if (text.Trim().Equals(SocialCoreManager.GetInstance().GetLoggedInEmailAddress(), StringComparison.OrdinalIgnoreCase))
         {
             this.m_transitionManager.TransitionForward(this.m_gameAgainstSelfPanel);
             return;

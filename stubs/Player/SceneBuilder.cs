@@ -95,10 +95,12 @@ public class SceneBuilder
 		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
 	};
 
-	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its box).
+	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its
+	// box, a caption on its button).
 	private static readonly Dictionary<string, string> s_parents = new Dictionary<string, string>
 	{
 		{ "m_checkmark", "m_checkbox" },
+		{ "m_playButtonLabel", "m_playButton" },
 	};
 
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).

@@ -90,6 +90,10 @@ namespace GameServer
 
         /// <summary>The game with this id, or null (for tests).</summary>
         public Game FindGame(string gameId) { lock (m_lock) return GameById(gameId); }
+        /// <summary>Every game the server keeps, oldest first (for tests).</summary>
+        public IReadOnlyList<Game> Games { get { lock (m_lock) return m_games.ToList(); } }
+        /// <summary>Drops a game, as a server that no longer keeps it (for tests).</summary>
+        public void ForgetGame(string gameId) { lock (m_lock) m_games.RemoveAll(g => g.GameId == gameId); }
 
         Game GameById(string gameId) => m_games.FirstOrDefault(g => g.GameId == gameId);
         static int PlayerIndex(Game game, User user) => game.Players.FindIndex(p => p.UserId == user.UserId);

@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Runtime.Loader;
 using GameServer;
 using Newtonsoft.Json;
 
@@ -83,6 +85,21 @@ public class GameStartTests : IClassFixture<ServerFixture>
 		{
 			m_server.Server.MaxActiveGames = 20;
 		}
+	}
+
+	[Fact]
+	public void AnAccountWithoutAnAddressStartsAGameByEmail()
+	{
+		Player("mailbob");
+		string users = Path.Combine(Directory.CreateTempSubdirectory("facebook").FullName, "users.json");
+		File.WriteAllText(users, "{ \"users\": [ { \"id\": \"fbmail\", \"name\": \"Fay\" } ] }");
+		TestPlayer fay = new TestPlayer(m_server.Root);
+		Type facebook = AssemblyLoadContext.GetLoadContext(fay.Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType("FacebookStandIn");
+		facebook.GetProperty("UsersFile").SetValue(null, users);
+		facebook.GetProperty("UserId").SetValue(null, "fbmail");
+		fay.Run("tap OnFacebookButtonClicked", "tap OnStartGameButtonClicked", "tap OnInviteFriendButtonClicked", "tap OnEmailButtonClicked",
+			"type 1 mailbob@example.com", "tap OnStartGameButtonClicked");
+		Shows(fay, "OverviewPanel", "m_theirNameLabel: mailbob");
 	}
 
 	[Fact]

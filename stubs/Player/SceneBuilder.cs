@@ -55,6 +55,7 @@ public class SceneBuilder
 		{ "m_answerInput", new[] { typeof(CategoryWidgetInput) } },
 		{ "RoundButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
 		{ "GameList", new[] { typeof(LayoutItem) } },
+		{ "ScoreHeaderWidget", new[] { typeof(LayoutItem) } },
 		{ "CategoryPackButton", new[] { typeof(UIButton), typeof(BoxCollider) } },
 	};
 
@@ -66,6 +67,18 @@ public class SceneBuilder
 		{ "m_startGameByUsernamePanel", typeof(StartGameByUsernamePanel) },
 		{ "m_confirmFacebookGamePanel", typeof(ConfirmFacebookGamePanel) },
 		{ "m_rematchPanel", typeof(RematchPanel) },
+	};
+
+	// Fields that name the object another panel's field of the same name holds (one timer for the answer panels).
+	private static readonly Dictionary<string, Type> s_owned = new Dictionary<string, Type>
+	{
+		{ "m_gameTimer", typeof(AnswerPanel) },
+	};
+
+	// Labels whose text the scene sets (script.field).
+	private static readonly Dictionary<string, string> s_texts = new Dictionary<string, string>
+	{
+		{ "TimesUpWidget.m_label", "Time's up!" },
 	};
 
 	// Arrays of components: how many children each gets.
@@ -80,15 +93,6 @@ public class SceneBuilder
 	// many pages (the scene's count is not in the scripts).
 	private static readonly Dictionary<Type, int> s_pages = new Dictionary<Type, int> { { typeof(HowToPlayPanel), 3 } };
 
-	// Fields (holder type.field) whose object sits inside the object another field of the holder names, so
-	// that hiding that row hides them.
-	private static readonly Dictionary<string, string> s_within = new Dictionary<string, string>
-	{
-		{ "SettingsPanel.m_facebookLinkCheckSprite", "m_facebookWidgetForEmailAccounts" },
-		{ "SettingsPanel.m_automaticPostingEmailCheckSprite", "m_facebookWidgetForEmailAccountsAutoPost" },
-		{ "SettingsPanel.m_automaticPostingFacebookCheckSprite", "m_facebookWidgetForFacebookAccounts" },
-	};
-
 	// Labels (holder type.field) that sit in a row which pulses once when the panel starts it, then sends the
 	// panel the message named here (the scene sets both on the row).
 	private static readonly Dictionary<string, string> s_pulsedRows = new Dictionary<string, string>
@@ -96,6 +100,23 @@ public class SceneBuilder
 		{ "SettingsPanel.m_usernameLabel", "OnUsernamePulsatorFinished" },
 		{ "SettingsPanel.m_emailLabel", "OnEmailPulsatorFinished" },
 		{ "SettingsPanel.m_passwordLabel", "OnPasswordPulsatorFinished" },
+	};
+
+	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read.
+	private static readonly Dictionary<string, Action<Component>> s_settings = new Dictionary<string, Action<Component>>
+	{
+		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
+	};
+
+	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its
+	// box, a caption on its button).
+	private static readonly Dictionary<string, string> s_parents = new Dictionary<string, string>
+	{
+		{ "m_checkmark", "m_checkbox" },
+		{ "m_playButtonLabel", "m_playButton" },
+		{ "m_facebookLinkCheckSprite", "m_facebookWidgetForEmailAccounts" },
+		{ "m_automaticPostingEmailCheckSprite", "m_facebookWidgetForEmailAccountsAutoPost" },
+		{ "m_automaticPostingFacebookCheckSprite", "m_facebookWidgetForFacebookAccounts" },
 	};
 
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).
@@ -196,7 +217,7 @@ public class SceneBuilder
 	{
 		return (typeof(TransitionPanel).IsAssignableFrom(type) && type != typeof(TransitionPanel))
 			|| type == typeof(TransitionManager) || type == typeof(HeaderPanel) || type == typeof(SceneController)
-			|| type == typeof(ResolutionSetup) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
+			|| type == typeof(ResolutionSetup) || type == typeof(ScreenshotCreator) || (type.Assembly == typeof(SceneController).Assembly && type.Name.EndsWith("Manager"));
 	}
 
 	private void Fill(Component component, bool inPrefab, int depth)
@@ -249,6 +270,17 @@ public class SceneBuilder
 			Component shared = Shared(linked);
 			return type == typeof(GameObject) ? (object)shared.gameObject : shared;
 		}
+		Type owner;
+		if (s_owned.TryGetValue(name, out owner) && holder.GetType() != owner && !inPrefab)
+		{
+			Component shared = Shared(owner);
+			FieldInfo ownerField = owner.GetField(name);
+			if (ownerField.GetValue(shared) == null)
+			{
+				ownerField.SetValue(shared, ValueFor(shared, ownerField, false, 0));
+			}
+			return ownerField.GetValue(shared);
+		}
 		if (type == typeof(Transform) && name.EndsWith("Prefab"))
 		{
 			Type[] components;
@@ -274,6 +306,11 @@ public class SceneBuilder
 				}
 			}
 			return array;
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			// Unity serializes a public list the scene leaves unset as an empty list.
+			return Activator.CreateInstance(type);
 		}
 		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
 		{
@@ -303,11 +340,6 @@ public class SceneBuilder
 		{
 			return near;
 		}
-		string within;
-		if (s_within.TryGetValue(holder.GetType().Name + "." + name, out within))
-		{
-			return Child((Component)holder.GetType().GetField(within).GetValue(holder), name, type, inPrefab, depth + 1);
-		}
 		string finished;
 		if (s_pulsedRows.TryGetValue(holder.GetType().Name + "." + name, out finished))
 		{
@@ -329,16 +361,17 @@ public class SceneBuilder
 		{
 			child.active = false;
 			child.transform.parent = holder.transform;
+			string parentField;
+			if (s_parents.TryGetValue(name, out parentField))
+			{
+				child.transform.parent = ((Component)holder.GetType().GetField(parentField).GetValue(holder)).transform;
+			}
 		}
 		if (type == typeof(GameObject))
 		{
 			return child;
 		}
-		if (type == typeof(Transform))
-		{
-			return child.transform;
-		}
-		Component component = child.AddComponent(type);
+		Component component = type == typeof(Transform) ? null : child.AddComponent(type);
 		Type[] companions;
 		if (s_companions.TryGetValue(name, out companions) || s_companions.TryGetValue(type.Name, out companions))
 		{
@@ -347,7 +380,21 @@ public class SceneBuilder
 				Fill(child.AddComponent(companion), inPrefab, depth + 1);
 			}
 		}
+		if (component == null)
+		{
+			return child.transform;
+		}
 		Fill(component, inPrefab, depth + 1);
+		Action<Component> setting;
+		if (s_settings.TryGetValue(holder.GetType().Name + "." + name, out setting))
+		{
+			setting(component);
+		}
+		string text;
+		if (component is UILabel && s_texts.TryGetValue(holder.GetType().Name + "." + name, out text))
+		{
+			((UILabel)component).text = text;
+		}
 		return component;
 	}
 

@@ -1,11 +1,14 @@
 // Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
 // and takes typed commands in place of touches and the screen:
-//   show               the active panel, then its active labels and inputs, numbered, and the spinner state
+//   show               the active panel, then its active labels and inputs, numbered, checked boxes, game
+//                      lists, marks (sprites that show a state), pulsing objects, the alerts the last
+//                      command raised and the spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
 //                      that has METHOD (not when its button is not enabled; OnClick comes after a press and release)
 //   wait SECONDS       let the game run
 //   pause / resume     the application goes to the background and back
+//   push [PAYLOAD]     a push notification arrives
 //   quit
 // After each command the frames run until the screen settles (no request, transition or spinner).
 // Game time runs at real speed while a request is in flight (the scripts time requests with Time.time).
@@ -22,6 +25,10 @@ public class PlayerSession
 {
 	private const float FRAME = 1f / 30f;
 	private const float SETTLE_LIMIT = 60f;
+
+	// Objects that show a state without text, shown by name while active (and their widget enabled): the game
+	// list's unread-chat bubble, a category pack's checkmark and lock.
+	private static readonly HashSet<string> s_marks = new HashSet<string> { "m_chatBubbleSprite", "m_checkmark", "m_lock" };
 
 	private readonly SceneBuilder m_scene = new SceneBuilder();
 	private readonly List<UIInput> m_shownInputs = new List<UIInput>();
@@ -55,6 +62,10 @@ public class PlayerSession
 		{
 			return "";
 		}
+		if (words[0] != "show")
+		{
+			EtceteraAndroid.Shown.Clear();
+		}
 		switch (words[0])
 		{
 			case "show":
@@ -66,6 +77,11 @@ public class PlayerSession
 			case "wait":
 				Advance(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
 				Settle(0f);
+				return "";
+			case "push":
+				// A push notification arriving: the plugin hands its payload to the game's push listener.
+				PushManager.GetInstance().gameObject.SendMessage("OnPushNotificationsReceived", words.Length > 1 ? line.Trim().Substring(5) : "");
+				Settle(0.5f);
 				return "";
 			case "pause":
 				EngineHost.Pause(true);
@@ -108,13 +124,44 @@ public class PlayerSession
 				{
 					text.Append("  label ").Append(++number).Append(' ').Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
 				}
+				else if (widget is UISprite && widget.name.EndsWith("CheckSprite"))
+				{
+					text.Append("  checked ").Append(widget.name).Append('\n');
+				}
+				else if (widget is GameList)
+				{
+					text.Append("  list ").Append(widget.name).Append('\n');
+				}
+				else if (widget is Transform && s_marks.Contains(widget.name) && (widget.GetComponent<UIWidget>() == null || widget.GetComponent<UIWidget>().enabled))
+				{
+					text.Append("  mark ").Append(widget.name).Append(" (").Append(Owner(widget.transform).name).Append(")\n");
+				}
+				else if (widget is Pulsator && ((Pulsator)widget).IsPulsating())
+				{
+					text.Append("  pulsing ").Append(widget.transform.parent.name).Append('\n');
+				}
 			}
+		}
+		foreach (string alert in EtceteraAndroid.Shown)
+		{
+			text.Append("  alert: ").Append(alert).Append('\n');
 		}
 		if (FCGUI.GetSpinnerEnabled())
 		{
 			text.Append("  (spinner)\n");
 		}
 		return text.ToString();
+	}
+
+	// The nearest object above with one of the game's scripts: the row a mark belongs to.
+	private static Transform Owner(Transform mark)
+	{
+		Transform up = mark.parent;
+		while (up.parent != null && !up.GetComponents<MonoBehaviour>().Any(c => c.GetType().Assembly == typeof(TransitionPanel).Assembly))
+		{
+			up = up.parent;
+		}
+		return up;
 	}
 
 	private bool IsInputLabel(UILabel label)

@@ -24,8 +24,8 @@ public class SceneBuilder
 		{ "m_chatNamePrefab", new[] { typeof(ChatNameWidget) } },
 		{ "m_chatMessagePrefab", new[] { typeof(ChatMessageWidget) } },
 		{ "m_tilePrefab", new[] { typeof(UILabel) } },
-		{ "m_iapShopItemButtonPrefab", new[] { typeof(IAPShopItemButton), typeof(BoxCollider) } },
-		{ "m_facebookFriendButtonPrefab", new[] { typeof(FacebookFriendButton), typeof(BoxCollider) } },
+		{ "m_iapShopItemButtonPrefab", new[] { typeof(IAPShopItemButton), typeof(LayoutItem), typeof(BoxCollider) } },
+		{ "m_facebookFriendButtonPrefab", new[] { typeof(FacebookFriendButton), typeof(LayoutItem), typeof(UIForwardEvents), typeof(BoxCollider) } },
 		{ "m_gameDataFactoryPrefab", new[] { typeof(WKGameDataFactory) } },
 	};
 
@@ -81,18 +81,42 @@ public class SceneBuilder
 		{ "TimesUpWidget.m_label", "Time's up!" },
 	};
 
-	// Fields whose object sits under the object of another field of the same script (a button's label).
-	private static readonly Dictionary<string, string> s_under = new Dictionary<string, string>
-	{
-		{ "m_playButtonLabel", "m_playButton" },
-	};
-
 	// Arrays of components: how many children each gets.
 	private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
 	{
 		{ "m_roundButtons", 3 },
 		{ "m_buttons", 6 },
 		{ "m_widgetsToEnable", 0 },
+	};
+
+	// Panels the scene has as a chain of pages, each naming the next in m_nextPanel (the last names none): how
+	// many pages (the scene's count is not in the scripts).
+	private static readonly Dictionary<Type, int> s_pages = new Dictionary<Type, int> { { typeof(HowToPlayPanel), 3 } };
+
+	// Labels (holder type.field) that sit in a row which pulses once when the panel starts it, then sends the
+	// panel the message named here (the scene sets both on the row).
+	private static readonly Dictionary<string, string> s_pulsedRows = new Dictionary<string, string>
+	{
+		{ "SettingsPanel.m_usernameLabel", "OnUsernamePulsatorFinished" },
+		{ "SettingsPanel.m_emailLabel", "OnEmailPulsatorFinished" },
+		{ "SettingsPanel.m_passwordLabel", "OnPasswordPulsatorFinished" },
+	};
+
+	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read.
+	private static readonly Dictionary<string, Action<Component>> s_settings = new Dictionary<string, Action<Component>>
+	{
+		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
+	};
+
+	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its
+	// box, a caption on its button).
+	private static readonly Dictionary<string, string> s_parents = new Dictionary<string, string>
+	{
+		{ "m_checkmark", "m_checkbox" },
+		{ "m_playButtonLabel", "m_playButton" },
+		{ "m_facebookLinkCheckSprite", "m_facebookWidgetForEmailAccounts" },
+		{ "m_automaticPostingEmailCheckSprite", "m_facebookWidgetForEmailAccountsAutoPost" },
+		{ "m_automaticPostingFacebookCheckSprite", "m_facebookWidgetForFacebookAccounts" },
 	};
 
 	// GameObject fields that name the object holding them (events forwarded to the panel itself).
@@ -107,6 +131,7 @@ public class SceneBuilder
 
 	private const int MAX_DEPTH = 8;
 
+	private readonly Dictionary<Type, int> m_pageCounts = new Dictionary<Type, int>();
 	private readonly Dictionary<Type, Component> m_shared = new Dictionary<Type, Component>();
 	private readonly List<Component> m_sharedOrder = new List<Component>();
 	private GameObject m_root;
@@ -129,6 +154,19 @@ public class SceneBuilder
 			Shared(singleton);
 		}
 		SceneController = (SceneController)Shared(typeof(SceneController));
+
+		// Scripts only the scene file places: the token count on the shop and tokens screens, the remove-ads
+		// button's caption, and the shop's category packs 1..5 (the server stand-in's, 50 tokens each).
+		Child(Shared(typeof(ShopPanel)), "m_tokenCount", typeof(TokenCount), false, 1);
+		((UILabel)Child(((ShopPanel)Shared(typeof(ShopPanel))).m_removeAdsButton, "m_removeAdsLabel", typeof(UILabel), false, 1)).text = "remove ads";
+		Child(Shared(typeof(IAPShopPanel)), "m_tokenCount", typeof(TokenCount), false, 1);
+		for (int i = 1; i <= 5; ++i)
+		{
+			CategoryPackButton pack = (CategoryPackButton)Child(Shared(typeof(ShopPanel)), "m_categoryPack" + i, typeof(CategoryPackButton), false, 1);
+			pack.m_itemId = i;
+			pack.m_cost = 50;
+			pack.m_name = "Pack " + i;
+		}
 
 		m_shared[typeof(SocialCoreManager)].gameObject.tag = "SocialCoreManager";
 		m_shared[typeof(FCFacebookManager)].gameObject.tag = "FCFacebookManager";
@@ -163,6 +201,16 @@ public class SceneBuilder
 		m_sharedOrder.Add(component);
 		Fill(component, false, 0);
 		return component;
+	}
+
+	private Component Page(Type type)
+	{
+		GameObject go = new GameObject(type.Name);
+		go.active = false;
+		go.transform.parent = m_root.transform;
+		Component page = go.AddComponent(type);
+		Fill(page, false, 0);
+		return page;
 	}
 
 	private static bool IsShared(Type type)
@@ -248,7 +296,14 @@ public class SceneBuilder
 			Array array = Array.CreateInstance(type.GetElementType(), count);
 			for (int i = 0; i < count; ++i)
 			{
-				array.SetValue(Child(holder, name + i, type.GetElementType(), inPrefab, depth), i);
+				object element = Child(holder, name + i, type.GetElementType(), inPrefab, depth);
+				array.SetValue(element, i);
+				// Rows with an item id are the category packs in order (0 = everyone's).
+				FieldInfo itemId = type.GetElementType().GetField("m_itemId");
+				if (itemId != null)
+				{
+					itemId.SetValue(element, i);
+				}
 			}
 			return array;
 		}
@@ -260,6 +315,12 @@ public class SceneBuilder
 		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
 		{
 			return null;
+		}
+		int pages;
+		if (name == "m_nextPanel" && type == holder.GetType() && s_pages.TryGetValue(type, out pages))
+		{
+			m_pageCounts[type] = m_pageCounts.TryGetValue(type, out int made) ? made + 1 : 2;
+			return m_pageCounts[type] <= pages ? Page(type) : null;
 		}
 		if (IsShared(type))
 		{
@@ -279,6 +340,17 @@ public class SceneBuilder
 		{
 			return near;
 		}
+		string finished;
+		if (s_pulsedRows.TryGetValue(holder.GetType().Name + "." + name, out finished))
+		{
+			Pulsator row = (Pulsator)Child(holder, name + "Row", typeof(Pulsator), inPrefab, depth);
+			row.m_notificationTarget = holder.gameObject;
+			row.m_notificationMessage = finished;
+			row.m_numberOfPulses = 1;
+			row.m_secondsPerPulse = 1f;
+			row.m_maxScale = new Vector3(1.1f, 1.1f, 1f);
+			return Child(row, name, type, inPrefab, depth + 1);
+		}
 		return Child(holder, name, type, inPrefab, depth);
 	}
 
@@ -288,9 +360,12 @@ public class SceneBuilder
 		if (!inPrefab)
 		{
 			child.active = false;
-			string above;
-			child.transform.parent = s_under.TryGetValue(name, out above)
-				? ((Component)holder.GetType().GetField(above).GetValue(holder)).transform : holder.transform;
+			child.transform.parent = holder.transform;
+			string parentField;
+			if (s_parents.TryGetValue(name, out parentField))
+			{
+				child.transform.parent = ((Component)holder.GetType().GetField(parentField).GetValue(holder)).transform;
+			}
 		}
 		if (type == typeof(GameObject))
 		{
@@ -310,6 +385,11 @@ public class SceneBuilder
 			return child.transform;
 		}
 		Fill(component, inPrefab, depth + 1);
+		Action<Component> setting;
+		if (s_settings.TryGetValue(holder.GetType().Name + "." + name, out setting))
+		{
+			setting(component);
+		}
 		string text;
 		if (component is UILabel && s_texts.TryGetValue(holder.GetType().Name + "." + name, out text))
 		{

@@ -54,9 +54,12 @@ namespace GameServer
         public int StartingTokens = 10;
         public int PackCost = 50;
         public int MaxActiveGames = 20;
+        /// <summary>The Facebook stand-in's users file (see FacebookStandIn): names Facebook accounts
+        /// after their users; with a file, tokens of users not in it are invalid.</summary>
+        public string FacebookUsersFile = Environment.GetEnvironmentVariable("FACEBOOK_STANDIN_FILE");
         /// <summary>Maps a Facebook access token to the Facebook user id it names; null = invalid token.
-        /// By default the token is the id.</summary>
-        public Func<string, string> FacebookIdForToken = token => string.IsNullOrWhiteSpace(token) ? null : token.Trim();
+        /// By default the token is "fbtoken-" and the id, as the Facebook stand-in makes them.</summary>
+        public Func<string, string> FacebookIdForToken;
 
         // ---- state ----
         readonly object m_lock = new object();
@@ -65,13 +68,14 @@ namespace GameServer
         readonly List<string> m_passwordResets = new List<string>();
         readonly List<string> m_suggestedCategories = new List<string>();
         readonly HashSet<string> m_tokenOrders = new HashSet<string>();
+        readonly List<string> m_tokenOrderRequests = new List<string>();
         readonly HashSet<string> m_adFreeOrders = new HashSet<string>();
         int m_nextUserId = 1001;
         HttpListener m_listener;
 
         public GameServerStandIn() : this(new Random()) { }
         public GameServerStandIn(int seed) : this(new Random(seed)) { }
-        GameServerStandIn(Random random) { m_random = random; }
+        GameServerStandIn(Random random) { m_random = random; FacebookIdForToken = FacebookIdInToken; }
 
         public int Port { get; private set; }
         /// <summary>The API root the client's server root setting takes, e.g. http://127.0.0.1:PORT/api/1/</summary>
@@ -89,6 +93,8 @@ namespace GameServer
         public IReadOnlyList<string> SuggestedCategories { get { lock (m_lock) return m_suggestedCategories.ToList(); } }
         /// <summary>Order ids of remove-ads purchases received (each once).</summary>
         public IReadOnlyCollection<string> AdFreeOrders { get { lock (m_lock) return m_adFreeOrders.ToList(); } }
+        /// <summary>Order ids of the addpurchasedtokens requests, in the order they came (repeats too).</summary>
+        public IReadOnlyList<string> TokenOrderRequests { get { lock (m_lock) return m_tokenOrderRequests.ToList(); } }
 
         // ---- listener ----
         /// <summary>Starts serving on 127.0.0.1:port; 0 picks a free port. Returns the port.</summary>
@@ -240,6 +246,21 @@ namespace GameServer
         User UserByUsername(string name) => m_users.FirstOrDefault(u => Same(u.Username, name?.Trim()));
         User UserByFacebookId(string fbId) => fbId == null ? null : m_users.FirstOrDefault(u => u.FacebookId == fbId);
 
+        string FacebookIdInToken(string token)
+        {
+            string id = string.IsNullOrWhiteSpace(token) ? null : Regex.Replace(token.Trim(), "^fbtoken-", "");
+            return id == null || !File.Exists(FacebookUsersFile ?? "") || FacebookName(id) != null ? id : null;
+        }
+
+        /// <summary>The name of a user in the Facebook users file, or null.</summary>
+        string FacebookName(string fbId)
+        {
+            if (FacebookUsersFile == null || !File.Exists(FacebookUsersFile)) return null;
+            var users = JObject.Parse(File.ReadAllText(FacebookUsersFile))["users"] as JArray;
+            var user = users?.FirstOrDefault(u => (string)u["id"] == fbId);
+            return user == null ? null : (string)user["name"] ?? fbId;
+        }
+
         string NewAuthToken(User user)
         {
             string token = Guid.NewGuid().ToString("N");
@@ -301,7 +322,7 @@ namespace GameServer
                 int status = AccountAlreadyExists;
                 if (user == null)
                 {
-                    user = NewUser(AccountFacebook, null, username);
+                    user = NewUser(AccountFacebook, null, username ?? FacebookName(fbId));
                     user.FacebookId = fbId;
                     status = Success;
                 }
@@ -456,10 +477,13 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>Reads the store's purchase data JSON: product id and order id (or purchase token).</summary>
-        static bool ReadOrder(string data, out string productId, out string orderId)
+        /// <summary>Reads the store's purchase data JSON: product id and order id (or purchase token). The data must
+        /// carry the store's signature (the billing stand-in signs with base64 SHA-256 of the data).</summary>
+        static bool ReadOrder(string data, string signature, out string productId, out string orderId)
         {
             productId = orderId = null;
+            string signed = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(data ?? "")));
+            if (signature != signed) return false;
             try
             {
                 if (!(JToken.Parse(data ?? "") is JObject o)) return false;
@@ -481,7 +505,8 @@ namespace GameServer
         {
             User user = UserById(f["userId"]);
             if (user == null) return Status(UserNotFound);
-            if (!ReadOrder(f["data"], out string productId, out string orderId)) return Status(InvalidRequest);
+            if (!ReadOrder(f["data"], f["signature"], out string productId, out string orderId)) return Status(InvalidRequest);
+            m_tokenOrderRequests.Add(orderId);
             int tokens = TokensForProduct(productId);
             if (tokens <= 0) return Status(ItemNotFound);
             if (m_tokenOrders.Add(orderId)) user.Tokens += tokens;   // each order counts once
@@ -490,7 +515,7 @@ namespace GameServer
 
         JObject RemoveAds(NameValueCollection f)
         {
-            if (!ReadOrder(f["data"], out string productId, out string orderId)) return Status(InvalidRequest);
+            if (!ReadOrder(f["data"], f["signature"], out string productId, out string orderId)) return Status(InvalidRequest);
             if (!productId.EndsWith(".removeads", StringComparison.OrdinalIgnoreCase) && productId != "removeads")
                 return Status(ItemNotFound);
             m_adFreeOrders.Add(orderId);

@@ -1,5 +1,3 @@
-using System.Reflection;
-using System.Runtime.Loader;
 using GameServer;
 
 // The game's jobs as two players type them against one server stand-in: answering, reviewing and
@@ -278,8 +276,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		Assert.Equal("ScorePanel", guest.Panel);
 
 		string image = Assert.Single(Directory.GetFiles(Path.Combine(guest.DataPath, "images")));
-		Assembly engine = AssemblyLoadContext.GetLoadContext(guest.Game).Assemblies.Single(a => a.GetName().Name == "Engine");
-		var shared = (List<string>)engine.GetType("UnityEngine.AndroidJavaObject").GetField("Started").GetValue(null);
+		var shared = (List<string>)guest.Static("UnityEngine.AndroidJavaObject", "Started");
 		Assert.Equal(2, shared.Count);
 		Assert.All(shared, line => Assert.Contains("setType image/jpeg, putExtra android.intent.extra.STREAM (parse content://", line));
 		Assert.Contains(".images/" + Path.GetFileName(image) + ")", shared[1]);

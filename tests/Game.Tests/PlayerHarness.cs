@@ -23,15 +23,23 @@ public sealed class TestPlayer
 		}
 	}
 
-	public TestPlayer(string serverRoot, string dataPath = null)
+	/// <param name="beforeStart">Runs before the scene loads, e.g. to set this player's stand-in settings (EngineType).</param>
+	public TestPlayer(string serverRoot, string dataPath = null, Action<TestPlayer> beforeStart = null)
 	{
 		DataPath = dataPath ?? Directory.CreateTempSubdirectory("player").FullName;
 		Context context = new Context();
 		Assembly player = context.LoadFromAssemblyName(new AssemblyName("Player"));
 		Game = context.LoadFromAssemblyName(new AssemblyName("Game"));
+		beforeStart?.Invoke(this);
 		Type sessionType = player.GetType("PlayerSession");
 		m_session = Activator.CreateInstance(sessionType, serverRoot, DataPath);
 		m_run = sessionType.GetMethod("Run");
+	}
+
+	/// <summary>A type of this player's engine stand-in (stubs/Engine), whose statics are this player's own.</summary>
+	public Type EngineType(string name)
+	{
+		return AssemblyLoadContext.GetLoadContext(Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType(name);
 	}
 
 	/// <summary>Runs typed commands; returns the output of the last.</summary>
@@ -58,6 +66,16 @@ public sealed class TestPlayer
 	public object ActivePanel
 	{
 		get { return m_session.GetType().GetProperty("ActivePanel").GetValue(m_session); }
+	}
+
+	/// <summary>Calls a static method, or reads a static property, of a type in this player's context: the
+	/// stand-ins' test hooks, e.g. Static("GoogleIAB", "TestMakeNextPurchaseSucceed").</summary>
+	public object Static(string typeName, string member)
+	{
+		Type type = Game.GetType(typeName)
+			?? AssemblyLoadContext.GetLoadContext(Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType(typeName);
+		PropertyInfo property = type.GetProperty(member);
+		return property != null ? property.GetValue(null) : type.GetMethod(member).Invoke(null, null);
 	}
 
 	/// <summary>Signs up a new e-mail account and lands on the game list.</summary>

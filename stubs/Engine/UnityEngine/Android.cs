@@ -23,7 +23,7 @@ namespace UnityEngine
 		private readonly List<string> m_calls = new List<string>();
 
 		/// <summary>Every activity started, as its "[share]" line.</summary>
-		public static readonly List<string> Started = new List<string>();
+		public static List<string> Started { get; } = new List<string>();
 
 		public void Call(string methodName, params object[] args)
 		{

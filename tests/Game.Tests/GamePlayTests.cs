@@ -91,6 +91,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		Assert.StartsWith("{\"m_answers\":[\"" + required + "o\",\"\",", game.Actions.Last(a => a.actionType == 3).actionData);
 		Assert.Equal(1, game.Step);
 		Assert.Equal(8, m_server.Server.FindUser("playhost" + n).Tokens);
+		Assert.Contains("m_label: 8\n", host.Run("tap OnBackButtonClicked", "tap OnShopButtonClicked", "show"));
 	}
 
 	[Fact]

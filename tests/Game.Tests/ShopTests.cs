@@ -190,5 +190,10 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.Equal("OverviewPanel", player.Panel);
 		Assert.False((bool)player.Static("AdMobAndroid", "IsBannerShowing"));
 		Assert.True((bool)player.Static("MoPubAndroid", "IsInterstitialLoaded"));
+
+		// Back on the overview after a turn, the requested interstitial shows.
+		player.Run("tap OnPlayButtonClicked", "tap OnFinishedButtonClicked", "tap OnSubmitButtonClicked");
+		Assert.Equal("OverviewPanel", player.Panel);
+		Assert.Equal(1, (int)player.Static("MoPubAndroid", "InterstitialsShown"));
 	}
 }

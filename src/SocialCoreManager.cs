@@ -233,8 +233,9 @@ public class SocialCoreManager : MonoBehaviour
 
 	public void WriteSavedGameData()
 	{
-		// Nothing is written while logged out or when no games are held.
-		if (m_loggedInUserId == null || m_gameDataDict.Count == 0)
+		// Nothing is written while logged out. With no games held only the user id is written, so a
+		// removed last game does not come back from the file.
+		if (m_loggedInUserId == null)
 			return;
 
 		// File layout: entry 0 is the user id and each following entry is one game as JSON.
@@ -595,8 +596,8 @@ public class SocialCoreManager : MonoBehaviour
 				m_gameTokensUpdatedDelegate(m_gameTokens);
 
 			// load saved data for the user being logged in
-			LoadSavedMessageCounts();
 			LoadSavedGameData();
+			LoadSavedMessageCounts();
 		}
 		
 		if (callback != null)

@@ -158,6 +158,11 @@ public class GameStartTests : IClassFixture<ServerFixture>
 		string[] saved = JsonConvert.DeserializeObject<string[]>(File.ReadAllText(Path.Combine(ann.DataPath, "savedGames.fcx")));
 		Assert.Equal(2, saved.Length);
 		Assert.Contains("\"m_gameId\":\"" + ids[1] + "\"", saved[1]);
+
+		// The last game goes from the file too.
+		m_server.Server.ForgetGame(ids[1]);
+		ann.Run("pause", "resume");
+		Assert.Single(JsonConvert.DeserializeObject<string[]>(File.ReadAllText(Path.Combine(ann.DataPath, "savedGames.fcx"))));
 	}
 
 	[Fact]

@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine (the Unity engine is not here): WWW, an HTTP request made with HttpClient in the
 // background. GET without post data, POST with it. isDone turns true when the answer (or the failure) is
-// in. error is null on success, else a string like Unity's: "couldn't connect to host" (the spelling the
-// scripts match), "Couldn't resolve host '...'", "404 Not Found". bytes is the body as received (not
-// un-gzipped), responseHeaders has upper-case names as Unity gives them, plus "STATUS".
+// in, from the frame after the request at the earliest, as in Unity. error is null on success, else a
+// string like Unity's: "couldn't connect to host" (the spelling the scripts match), "Couldn't resolve host
+// '...'", "404 Not Found". bytes is the body as received (not un-gzipped), responseHeaders has upper-case
+// names as Unity gives them, plus "STATUS".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +24,7 @@ namespace UnityEngine
 		private readonly string m_url;
 		private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
 		private volatile bool m_isDone;
+		private readonly int m_startFrame = Time.frameCount;
 		private string m_error;
 		private byte[] m_bytes = new byte[0];
 		private Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
@@ -57,14 +59,15 @@ namespace UnityEngine
 		}
 
 		public string url { get { return m_url; } }
-		public bool isDone { get { return m_isDone; } }
-		public float progress { get { return m_isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return m_isDone ? 1f : 0f; } }
-		public string error { get { return m_isDone ? m_error : null; } }
-		public byte[] bytes { get { return m_isDone ? m_bytes : new byte[0]; } }
+		// As in Unity, an answer shows from the frame after the request at the earliest.
+		public bool isDone { get { return m_isDone && Time.frameCount > m_startFrame; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public float uploadProgress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return isDone ? m_error : null; } }
+		public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
 		public int bytesDownloaded { get { return bytes.Length; } }
-		public string text { get { return m_isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
-		public Dictionary<string, string> responseHeaders { get { return m_isDone ? m_responseHeaders : new Dictionary<string, string>(); } }
+		public string text { get { return isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
+		public Dictionary<string, string> responseHeaders { get { return isDone ? m_responseHeaders : new Dictionary<string, string>(); } }
 
 		// A new texture sized from the image in the body (see Texture2D.LoadImage).
 		public Texture2D texture
@@ -72,14 +75,14 @@ namespace UnityEngine
 			get
 			{
 				Texture2D t = new Texture2D(2, 2);
-				if (m_isDone) t.LoadImage(m_bytes);
+				if (isDone) t.LoadImage(m_bytes);
 				return t;
 			}
 		}
 
 		public void LoadImageIntoTexture(Texture2D tex)
 		{
-			if (m_isDone) tex.LoadImage(m_bytes);
+			if (isDone) tex.LoadImage(m_bytes);
 		}
 
 		public void Dispose()

@@ -34,7 +34,6 @@ public class PlayerSession
 	private readonly List<UIInput> m_shownInputs = new List<UIInput>();
 
 	public bool Quit { get; private set; }
-	public SceneBuilder Scene { get { return m_scene; } }
 
 	public PlayerSession(string serverRoot, string dataPath)
 	{

@@ -75,12 +75,6 @@ public class SceneBuilder
 		{ "m_gameTimer", typeof(AnswerPanel) },
 	};
 
-	// Labels whose text the scene sets (script.field).
-	private static readonly Dictionary<string, string> s_texts = new Dictionary<string, string>
-	{
-		{ "TimesUpWidget.m_label", "Time's up!" },
-	};
-
 	// Arrays of components: how many children each gets.
 	private static readonly Dictionary<string, int> s_arrays = new Dictionary<string, int>
 	{
@@ -102,9 +96,11 @@ public class SceneBuilder
 		{ "SettingsPanel.m_passwordLabel", "OnPasswordPulsatorFinished" },
 	};
 
-	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read.
+	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read;
+	// the time's-up label's text.
 	private static readonly Dictionary<string, Action<Component>> s_settings = new Dictionary<string, Action<Component>>
 	{
+		{ "TimesUpWidget.m_label", c => ((UILabel)c).text = "Time's up!" },
 		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
 	};
 
@@ -389,11 +385,6 @@ public class SceneBuilder
 		if (s_settings.TryGetValue(holder.GetType().Name + "." + name, out setting))
 		{
 			setting(component);
-		}
-		string text;
-		if (component is UILabel && s_texts.TryGetValue(holder.GetType().Name + "." + name, out text))
-		{
-			((UILabel)component).text = text;
 		}
 		return component;
 	}

@@ -28,6 +28,8 @@ public class PendingPurchasesManager : MonoBehaviour
 
 	#region Member Data
 
+	public CategoricalPurchaseManager m_purchaseManager;
+
 	// Stored as an EasySave string array of (userId, data, signature) triples, oldest first.
 	private const string PENDING_PURCHASES_FILE_NAME = "pendingPurchases.fcx";
 	private const int FIELDS_PER_PURCHASE = 3;
@@ -91,7 +93,9 @@ public class PendingPurchasesManager : MonoBehaviour
 		}
 
 		// The server echoes the signature of the purchase it credited.
-		RemovePurchase(FindPurchase(signature));
+		PendingPurchase credited = FindPurchase(signature);
+		ConsumePurchase(credited);
+		RemovePurchase(credited);
 
 		SendPendingRequests();
 	}
@@ -111,6 +115,21 @@ public class PendingPurchasesManager : MonoBehaviour
 			}
 		}
 		return null;
+	}
+
+	// A credited purchase is consumed, so the store sells its product again and no longer hands it back.
+	private void ConsumePurchase(PendingPurchase purchase)
+	{
+		if (null == purchase || null == m_purchaseManager)
+		{
+			return;
+		}
+
+		GooglePlayOrderData orderData = m_purchaseManager.GetGooglePlayOrderData(purchase.m_data);
+		if (null != orderData && m_purchaseManager.IsProductConsumable(orderData.productId))
+		{
+			m_purchaseManager.ConsumeProduct(orderData.productId);
+		}
 	}
 
 	private void RemovePurchase(PendingPurchase purchase)

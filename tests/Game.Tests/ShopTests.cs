@@ -95,10 +95,12 @@ public class ShopTests : IClassFixture<ServerFixture>
 		player.Run("tap OnClick 2");
 		Assert.Contains("m_label: 610\n", player.Run("show"));
 
-		// Opening the store again hands the unconsumed order over again; the server counts it once.
+		// The credited order is consumed: the same pack sells again, and the store hands no order back.
+		player.Static("GoogleIAB", "TestMakeNextPurchaseSucceed");
+		player.Run("tap OnClick 2");
 		player.Run("tap OnBackButtonClicked", "tap OnGetMoreTokensButtonClicked");
-		Assert.Equal(610, m_server.Server.FindUser("tokens@example.com").Tokens);
-		Assert.Contains("m_label: 610\n", player.Run("show"));
+		Assert.Equal(1210, m_server.Server.FindUser("tokens@example.com").Tokens);
+		Assert.Contains("m_label: 1210\n", player.Run("show"));
 	}
 
 	[Fact]

@@ -38,7 +38,7 @@ namespace GameServer
             public string UserId;
             public string Email;            // null for Facebook and guest accounts
             public string Username;
-            public string Password;         // null until changepassword sets one
+            public string Password;         // null until changepassword or a reset sets one
             public int AccountType;
             public int Tokens;
             public List<int> OwnedItems = new List<int>();
@@ -365,6 +365,9 @@ namespace GameServer
             if (user == null) return Status(UserNotFound);
             if (user.AccountType == AccountFacebook) return Status(IsFacebookAccount);
             m_passwordResets.Add(user.UserId);
+            // The reset mail: a new password, printed on the console where the real server would send it.
+            user.Password = new string(Enumerable.Range(0, 8).Select(_ => "abcdefghjkmnpqrstuvwxyz23456789"[m_random.Next(31)]).ToArray());
+            Console.WriteLine("[mail] " + user.Email + ": your new password is " + user.Password);
             return Status(Success);
         }
 

@@ -87,7 +87,7 @@ public class SettingsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void ForgotPasswordRecordsTheResetAndGoesBack()
+	public void ForgotPasswordMailsAPasswordThatSignsIn()
 	{
 		new TestPlayer(m_server.Root).SignUp("forgot@example.com");
 		TestPlayer player = new TestPlayer(m_server.Root);
@@ -95,9 +95,12 @@ public class SettingsTests : IClassFixture<ServerFixture>
 		Assert.Equal("ResetPasswordPanel", player.Panel);
 		player.Run("tap OnResetButtonClicked");
 		Assert.Equal("ResetPasswordSuccessPanel", player.Panel);
-		Assert.Contains(m_server.Server.FindUser("forgot@example.com").UserId, m_server.Server.PasswordResetRequests);
 		player.Run("tap OnOkayButtonClicked");
 		Assert.Equal("EnterPasswordPanel", player.Panel);
+		// The password the server stand-in's reset mail gives.
+		string mailed = m_server.Server.FindUser("forgot@example.com").Password;
+		player.Run("type 1 " + mailed, "tap OnPlayButtonClicked");
+		Assert.Equal("GameListPanel", player.Panel);
 	}
 
 	[Fact]

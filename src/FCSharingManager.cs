@@ -44,7 +44,7 @@ public static class FCSharingManager
 	/// </summary>
 	public static string GenerateEntryName()
 	{
-		return "categorical_" + Guid.NewGuid().ToString("N");
+		return "answer_" + Guid.NewGuid().ToString("N");
 	}
 
 	/// <summary>

@@ -7,7 +7,7 @@ using UnityEngine;
 /// Makes the image a player shares for one answer: a card with the round, the round's letter tiles,
 /// the category and both answers, written to an image file. The card is an object of its own in the
 /// scene, kept hidden; it is filled in and shown only while the image is taken. The renderer draws
-/// it; this class only sizes and saves the image.
+/// it; this class reads the card's rectangle off the screen and saves it.
 /// </summary>
 public class ScreenshotCreator : MonoBehaviour
 {
@@ -46,8 +46,8 @@ public class ScreenshotCreator : MonoBehaviour
 
 	/// <summary>
 	/// Fills the card with the round and the widget's category and answers, waits delay seconds (a
-	/// negative or zero delay waits one frame, for the card to be drawn) and writes the card's image
-	/// to path. The engine encodes PNG only, so both formats are written as PNG (image readers go by
+	/// negative or zero delay waits one frame), reads the drawn card at the end of the frame and
+	/// writes its image to path. The engine encodes PNG only, so both formats are written as PNG (image readers go by
 	/// the content, not the ".jpg" name) and quality, the JPEG quality, is not used. The callback
 	/// always comes, on a later frame.
 	/// </summary>
@@ -75,6 +75,7 @@ public class ScreenshotCreator : MonoBehaviour
 		{
 			yield return null;
 		}
+		yield return new WaitForEndOfFrame();
 
 		byte[] imageBytes = CaptureCard();
 
@@ -147,17 +148,22 @@ public class ScreenshotCreator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The card's image in pixels: the card's size in UI units times the pixels per unit.
+	/// Reads the card's rectangle off the drawn screen: the card's bounds in UI units, whose origin is
+	/// the screen's centre, times the pixels per unit.
 	/// </summary>
 	private byte[] CaptureCard()
 	{
 		Transform cardTransform = (null != m_card) ? m_card.transform : transform;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(cardTransform);
+		Vector3 bottomLeft = cardTransform.localPosition + bounds.min;
 
 		int width = Mathf.Max(1, Mathf.RoundToInt(bounds.size.x * FCGUI.ScaleFactor));
 		int height = Mathf.Max(1, Mathf.RoundToInt(bounds.size.y * FCGUI.ScaleFactor));
 
 		Texture2D texture = new Texture2D(width, height);
+		texture.ReadPixels(new Rect(Screen.width / 2.0f + bottomLeft.x * FCGUI.ScaleFactor,
+			Screen.height / 2.0f + bottomLeft.y * FCGUI.ScaleFactor, width, height), 0, 0);
+		texture.Apply();
 		byte[] imageBytes = texture.EncodeToPNG();
 		Destroy(texture);
 

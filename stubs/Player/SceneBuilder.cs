@@ -104,10 +104,16 @@ public class SceneBuilder
 		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
 	};
 
-	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its
-	// box, a caption on its button).
+	// Fields (by name, or holder type.field) whose object sits under another field's object of the same holder, as
+	// in the scene (a checkmark in its box, a caption on its button, the share card's parts on the card).
 	private static readonly Dictionary<string, string> s_parents = new Dictionary<string, string>
 	{
+		{ "ScreenshotCreator.m_roundLabel", "m_card" },
+		{ "ScreenshotCreator.m_categoryLabel", "m_card" },
+		{ "ScreenshotCreator.m_yourAnswerLabel", "m_card" },
+		{ "ScreenshotCreator.m_theirAnswerLabel", "m_card" },
+		{ "ScreenshotCreator.m_requiredTiles", "m_card" },
+		{ "ScreenshotCreator.m_bonusTiles", "m_card" },
 		{ "m_checkmark", "m_checkbox" },
 		{ "m_playButtonLabel", "m_playButton" },
 		{ "m_facebookLinkCheckSprite", "m_facebookWidgetForEmailAccounts" },
@@ -358,9 +364,10 @@ public class SceneBuilder
 			child.active = false;
 			child.transform.parent = holder.transform;
 			string parentField;
-			if (s_parents.TryGetValue(name, out parentField))
+			if (s_parents.TryGetValue(holder.GetType().Name + "." + name, out parentField) || s_parents.TryGetValue(name, out parentField))
 			{
-				child.transform.parent = ((Component)holder.GetType().GetField(parentField).GetValue(holder)).transform;
+				object parent = holder.GetType().GetField(parentField).GetValue(holder);
+				child.transform.parent = parent is GameObject ? ((GameObject)parent).transform : ((Component)parent).transform;
 			}
 		}
 		if (type == typeof(GameObject))

@@ -1,3 +1,4 @@
+using System.Buffers.Binary;
 using GameServer;
 
 // The game's jobs as two players type them against one server stand-in: answering, reviewing and
@@ -281,5 +282,18 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		Assert.Equal(2, shared.Count);
 		Assert.All(shared, line => Assert.Contains("setType image/jpeg, putExtra android.intent.extra.STREAM (parse content://", line));
 		Assert.Contains(".images/" + Path.GetFileName(image) + ")", shared[1]);
+
+		// The image is the card as drawn (its parts shown again as they were taken): its size times the pixels per unit.
+		object creator = guest.ActivePanel.GetType().GetField("m_screenshotCreator").GetValue(guest.ActivePanel);
+		object card = creator.GetType().GetField("m_card").GetValue(creator);
+		card.GetType().GetMethod("SetActiveRecursively").Invoke(card, new object[] { true });
+		object bounds = guest.EngineType("NGUIMath").GetMethod("CalculateRelativeWidgetBounds")
+			.Invoke(null, new[] { card.GetType().GetProperty("transform").GetValue(card) });
+		object size = bounds.GetType().GetProperty("size").GetValue(bounds);
+		float scale = (float)guest.Static("FCGUI", "ScaleFactor");
+		byte[] png = File.ReadAllBytes(image);
+		Assert.True((float)size.GetType().GetField("y").GetValue(size) > 1f);
+		Assert.Equal((int)Math.Round((float)size.GetType().GetField("x").GetValue(size) * scale), BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)));
+		Assert.Equal((int)Math.Round((float)size.GetType().GetField("y").GetValue(size) * scale), BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20)));
 	}
 }

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine (the Unity engine is not here): Texture and Texture2D. Nothing is drawn: a
-// texture keeps its size and the pixels written into it. LoadImage reads the size of a PNG; EncodeToPNG
-// writes a real PNG of the pixels (blank unless set), so a screenshot file is a valid image.
+// Stand-in for UnityEngine (the Unity engine is not here): Texture and Texture2D, a plain renderer stand-in.
+// Nothing is drawn, so reading the screen (ReadPixels) leaves a texture blank: it keeps its size, and
+// EncodeToPNG writes a real, blank PNG of that size. LoadImage reads the size of a PNG or JPEG.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -11,40 +11,16 @@ namespace UnityEngine
 	{
 		protected int m_width;
 		protected int m_height;
-
-		public int width { get { return m_width; } }
-		public int height { get { return m_height; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class Texture2D : Texture
 	{
-		private Color32[] m_pixels;
 		private byte[] m_encoded;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-		{
-		}
-
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height)
 		{
 			m_width = Math.Max(0, width);
 			m_height = Math.Max(0, height);
-			this.format = format;
-		}
-
-		public TextureFormat format { get; private set; }
-		public int mipmapCount { get { return 1; } }
-
-		private Color32[] Pixels
-		{
-			get
-			{
-				if (m_pixels == null || m_pixels.Length != m_width * m_height) m_pixels = new Color32[m_width * m_height];
-				return m_pixels;
-			}
 		}
 
 		// Takes the size of a PNG (IHDR) or JPEG (SOFn); the pixels are not decoded.
@@ -54,78 +30,20 @@ namespace UnityEngine
 			if (data == null || !ReadImageSize(data, out w, out h)) return false;
 			m_width = w;
 			m_height = h;
-			m_pixels = null;
 			m_encoded = (byte[])data.Clone();
 			return true;
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;
-			Pixels[y * m_width + x] = color;
-			m_encoded = null;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (m_width == 0 || m_height == 0) return Color.clear;
-			x = Mathf.Clamp(x, 0, m_width - 1);
-			y = Mathf.Clamp(y, 0, m_height - 1);
-			return Pixels[y * m_width + x];
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Color32[] p = Pixels;
-			for (int i = 0; i < p.Length && i < colors.Length; i++) p[i] = colors[i];
-			m_encoded = null;
-		}
-
-		public Color[] GetPixels()
-		{
-			Color32[] p = Pixels;
-			Color[] colors = new Color[p.Length];
-			for (int i = 0; i < p.Length; i++) colors[i] = p[i];
-			return colors;
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			Color32[] p = Pixels;
-			Array.Copy(colors, p, Math.Min(colors.Length, p.Length));
-			m_encoded = null;
-		}
-
-		public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
-
-		// The screen is never drawn, so reading it leaves the pixels as they are.
+		// The screen is never drawn, so the pixels read stay blank.
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-		public bool Resize(int width, int height)
-		{
-			m_width = width;
-			m_height = height;
-			m_pixels = null;
-			m_encoded = null;
-			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
-		}
-
-		// A loaded PNG is given back as it came; otherwise the pixels are encoded as 8-bit RGBA.
+		// A loaded PNG is given back as it came; otherwise a blank 8-bit RGBA image of the texture's size.
 		public byte[] EncodeToPNG()
 		{
 			if (m_encoded != null && m_encoded.Length > 8 && m_encoded[0] == 0x89 && m_encoded[1] == (byte)'P') return (byte[])m_encoded.Clone();
-			return Png.Encode(m_width, m_height, Pixels);
+			return Png.Encode(m_width, m_height);
 		}
 
 		private static bool ReadImageSize(byte[] d, out int w, out int h)
@@ -158,12 +76,12 @@ namespace UnityEngine
 		}
 	}
 
-	// A minimal PNG writer: 8-bit RGBA, no filtering, zlib-compressed.
+	// A minimal PNG writer: blank 8-bit RGBA rows, no filtering, zlib-compressed.
 	internal static class Png
 	{
 		private static uint[] s_crcTable;
 
-		internal static byte[] Encode(int width, int height, Color32[] pixels)
+		internal static byte[] Encode(int width, int height)
 		{
 			MemoryStream png = new MemoryStream();
 			png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
@@ -175,23 +93,12 @@ namespace UnityEngine
 			header[9] = 6;   // colour type RGBA
 			WriteChunk(png, "IHDR", header);
 
-			// PNG rows run top to bottom; Unity's pixel rows run bottom to top.
 			MemoryStream raw = new MemoryStream();
 			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Optimal, true))
 			{
 				byte[] row = new byte[1 + width * 4];
-				for (int y = height - 1; y >= 0; y--)
+				for (int y = 0; y < height; y++)
 				{
-					row[0] = 0;
-					for (int x = 0; x < width; x++)
-					{
-						Color32 c = pixels[y * width + x];
-						int o = 1 + x * 4;
-						row[o] = c.r;
-						row[o + 1] = c.g;
-						row[o + 2] = c.b;
-						row[o + 3] = c.a;
-					}
 					z.Write(row, 0, row.Length);
 				}
 			}
@@ -239,28 +146,5 @@ namespace UnityEngine
 			foreach (byte b in data) crc = s_crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
 			return crc ^ 0xFFFFFFFFu;
 		}
-	}
-
-	public enum TextureFormat
-	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5,
-		RGB565 = 7
-	}
-
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
 	}
 }

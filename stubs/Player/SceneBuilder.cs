@@ -97,11 +97,12 @@ public class SceneBuilder
 	};
 
 	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read;
-	// the time's-up label's text.
+	// the time's-up label's text; the game-list row's colour tween tells its row when it ends.
 	private static readonly Dictionary<string, Action<Component>> s_settings = new Dictionary<string, Action<Component>>
 	{
 		{ "TimesUpWidget.m_label", c => ((UILabel)c).text = "Time's up!" },
 		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
+		{ "GameListButton.m_colorTween", c => { ColorTween t = (ColorTween)c; t.m_notificationTarget = c.transform.parent.gameObject; t.m_notificationMessage = "OnColorTweenFinished"; } },
 	};
 
 	// Fields whose object sits under another field's object of the same holder, as in the scene (a checkmark in its
@@ -255,6 +256,11 @@ public class SceneBuilder
 		if (s_self.Contains(name))
 		{
 			return holder.gameObject;
+		}
+		if (name == "m_notificationTarget")
+		{
+			// A tween or pulsator tells no one when it ends unless the scene names the target (s_settings, s_pulsedRows).
+			return null;
 		}
 		Type linked;
 		if (s_links.TryGetValue(name, out linked))

@@ -1,11 +1,12 @@
 // Stand-in for the Unity player (Unity is not here): loads the game's scene (SceneBuilder), runs its frames
 // and takes typed commands in place of touches and the screen:
-//   show               the active panel, then its active labels and inputs, numbered, checked boxes, game
-//                      lists, marks (sprites that show a state), pulsing objects, the alerts the last
-//                      command raised and the spinner state
+//   show               the active panel, the buttons a tap reaches, then its active labels and the enabled
+//                      inputs, numbered, checked boxes, game lists, marks (sprites that show a state),
+//                      pulsing objects, the alerts the last command raised and the spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
-//                      that has METHOD (not when its button is not enabled; OnClick comes after a press and release)
+//                      that has METHOD (not when its button is hidden or not enabled; OnClick comes after a
+//                      press and release)
 //   wait SECONDS       let the game run
 //   pause / resume     the application goes to the background and back
 //   push [PAYLOAD]     a push notification arrives
@@ -107,14 +108,15 @@ public class PlayerSession
 		if (panel != null)
 		{
 			IEnumerable<string> buttons = panel.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-				.Where(m => m.Name.StartsWith("On") && m.Name.EndsWith("Clicked") && m.GetParameters().Length == 0).Select(m => m.Name).Distinct();
+				.Where(m => m.Name.StartsWith("On") && m.Name.EndsWith("Clicked") && m.GetParameters().Length == 0).Select(m => m.Name).Distinct()
+				.Where(m => Refusal(panel.gameObject, m, false) == null);
 			text.Append("  buttons: ").Append(string.Join(" ", buttons)).Append('\n');
 			int number = 0;
 			foreach (Component widget in Under(panel.transform).SelectMany(t => t.GetComponents<Component>()))
 			{
 				UIInput input = widget as UIInput;
 				UILabel label = widget as UILabel;
-				if (input != null)
+				if (input != null && input.enabled)
 				{
 					m_shownInputs.Add(input);
 					text.Append("  input ").Append(m_shownInputs.Count).Append(' ').Append(input.name).Append(": ").Append(input.text.Length == 0 && !string.IsNullOrEmpty(input.defaultText) ? "(" + input.defaultText + ")" : input.text).Append('\n');
@@ -207,14 +209,10 @@ public class PlayerSession
 		{
 			return panel.GetType().Name + " has no " + method + "\n";
 		}
-		// NGUI gets no touch on a button that is not enabled: a row's own button, or the panel's m_nameButton
-		// field for its OnNameButtonClicked handler.
-		FieldInfo field = method.StartsWith("On") && method.EndsWith("Clicked") && method.Length > 9
-			? panel.GetType().GetField("m_" + char.ToLower(method[2]) + method.Substring(3, method.Length - 10)) : null;
-		UIButton button = words.Length > 2 ? target.GetComponent<UIButton>() : field == null ? null : field.GetValue(panel) as UIButton;
-		if (button != null && !button.isEnabled)
+		string refusal = Refusal(target, method, words.Length > 2);
+		if (refusal != null)
 		{
-			return method + ": the button is not enabled\n";
+			return refusal;
 		}
 		if (method == "OnClick")
 		{
@@ -227,9 +225,34 @@ public class PlayerSession
 		return "";
 	}
 
+	// Why a tap on METHOD of the target gets no touch (null: it gets one). NGUI gets no touch on a button that is
+	// hidden (not active in the scene) or not enabled: the m_nameButton field of the script with
+	// OnNameButtonClicked, else a row's own object.
+	private static string Refusal(GameObject target, string method, bool row)
+	{
+		Component script = target.GetComponents<Component>().First(c => HasMethod(c, method));
+		FieldInfo field = method.StartsWith("On") && method.EndsWith("Clicked") && method.Length > 9
+			? script.GetType().GetField("m_" + char.ToLower(method[2]) + method.Substring(3, method.Length - 10)) : null;
+		Component button = field != null ? field.GetValue(script) as Component : row ? target.transform : null;
+		if (button != null && !button.gameObject.activeInHierarchy)
+		{
+			return method + ": the button is hidden\n";
+		}
+		if (button != null && button.GetComponent<UIButton>() != null && !button.GetComponent<UIButton>().isEnabled)
+		{
+			return method + ": the button is not enabled\n";
+		}
+		return null;
+	}
+
 	private static bool HasMethod(GameObject go, string method)
 	{
-		return go.GetComponents<Component>().Any(c => c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null);
+		return go.GetComponents<Component>().Any(c => HasMethod(c, method));
+	}
+
+	private static bool HasMethod(Component c, string method)
+	{
+		return c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null;
 	}
 
 	private static IEnumerable<Transform> Under(Transform root)

@@ -95,15 +95,19 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void UnderTwoTokensTheBoostIsOffAndTheTimerRunningOutShowsTimesUp()
+	public void UnderTwoTokensTheBoostIsOffAndTheTimerRunningOutShowsTimesUpAndTakesNoMoreAnswers()
 	{
 		var (host, guest, n) = NewGame(m_server.Root);
 		Answer(host, "a");
 		m_server.Server.FindUser("playguest" + n).Tokens = 1;
 		Open(guest);
+		// an invitee has no resign button
+		Assert.DoesNotContain("OnResignButtonClicked", guest.Run("show"));
+		Assert.Equal("OnResignButtonClicked: the button is hidden\n", guest.Run("tap OnResignButtonClicked"));
 		string required = string.Concat(Shown(guest.Run("tap OnPlayButtonClicked", "show"), "m_tilePrefab(Clone)").Take(2)).ToLower();
 		Assert.Equal("OnTimeBoostButtonClicked: the button is not enabled\n", guest.Run("tap OnTimeBoostButtonClicked"));
 		Assert.Contains("m_label: Time's up!", guest.Run("wait 123", "show"));
+		Assert.Equal("no input 1\n", guest.Run("type 1 " + required));
 		guest.Run("tap OnBackButtonClicked", "tap OnPlayButtonClicked");
 		for (int i = 1; i <= 6; ++i)
 		{
@@ -131,6 +135,8 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		Assert.StartsWith("panel: ReviewPanel", shown);
 		Assert.Equal(new[] { required + "e", required + "ee" }, Shown(shown, "m_youAnswerLabel"));
 		Assert.Equal(new[] { required + "a", required + "aa" }, Shown(shown, "m_themAnswerLabel"));
+		// no challenge to an answer they left empty
+		Assert.Equal("OnChallengeButtonClicked: the button is hidden\n", guest.Run("tap OnChallengeButtonClicked 3"));
 
 		guest.Run("tap OnChallengeButtonClicked 1", "type 1 not a real one", "tap OnSubmitButtonClicked");
 		Assert.Equal("OverviewPanel", guest.Panel);

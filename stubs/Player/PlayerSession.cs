@@ -2,7 +2,8 @@
 // and takes typed commands in place of touches and the screen:
 //   show               the active panel, the buttons a tap reaches, then its active labels and the enabled
 //                      inputs, numbered, checked boxes, game lists, marks (sprites that show a state),
-//                      pulsing objects, the alerts the last command raised and the spinner state
+//                      pulsing objects, the alerts the last command raised, the ads on screen (the banner
+//                      while it shows, an interstitial the last command showed) and the spinner state
 //   type N TEXT        TEXT into input N (as show numbers them), then deselect it as a tap elsewhere would
 //   tap METHOD [N]     the message a button sends: to the active panel, or to the N-th object under it
 //                      that has METHOD (not when its button is hidden or not enabled; OnClick comes after a
@@ -33,6 +34,7 @@ public class PlayerSession
 
 	private readonly SceneBuilder m_scene = new SceneBuilder();
 	private readonly List<UIInput> m_shownInputs = new List<UIInput>();
+	private int m_interstitialsBefore;
 
 	public bool Quit { get; private set; }
 
@@ -65,6 +67,7 @@ public class PlayerSession
 		if (words[0] != "show")
 		{
 			EtceteraAndroid.Shown.Clear();
+			m_interstitialsBefore = MoPubAndroid.InterstitialsShown;
 		}
 		switch (words[0])
 		{
@@ -146,6 +149,14 @@ public class PlayerSession
 		foreach (string alert in EtceteraAndroid.Shown)
 		{
 			text.Append("  alert: ").Append(alert).Append('\n');
+		}
+		if (AdMobAndroid.IsBannerShowing)
+		{
+			text.Append("  ad: banner\n");
+		}
+		if (MoPubAndroid.InterstitialsShown > m_interstitialsBefore)
+		{
+			text.Append("  ad: interstitial\n");
 		}
 		if (FCGUI.GetSpinnerEnabled())
 		{

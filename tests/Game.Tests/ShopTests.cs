@@ -181,11 +181,9 @@ public class ShopTests : IClassFixture<ServerFixture>
 	{
 		new TestPlayer(m_server.Root).SignUp("adsfoe@example.com", "adsfoe");
 		TestPlayer player = new TestPlayer(m_server.Root).SignUp("ads@example.com");
-		Assert.True((bool)player.Static("AdMobAndroid", "IsBannerShowing"));
-		player.Run("tap OnShopButtonClicked");
-		Assert.False((bool)player.Static("AdMobAndroid", "IsBannerShowing"));
-		player.Run("tap OnBackButtonClicked");
-		Assert.True((bool)player.Static("AdMobAndroid", "IsBannerShowing"));
+		Assert.Contains("  ad: banner\n", player.Run("show"));
+		Assert.DoesNotContain("ad: banner", player.Run("tap OnShopButtonClicked", "show"));
+		Assert.Contains("  ad: banner\n", player.Run("tap OnBackButtonClicked", "show"));
 
 		player.Run("tap OnStartGameButtonClicked", "tap OnInviteFriendButtonClicked", "tap OnUsernameButtonClicked",
 			"type 1 adsfoe", "tap OnStartGameButtonClicked");
@@ -194,8 +192,9 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.True((bool)player.Static("MoPubAndroid", "IsInterstitialLoaded"));
 
 		// Back on the overview after a turn, the requested interstitial shows.
-		player.Run("tap OnPlayButtonClicked", "tap OnFinishedButtonClicked", "tap OnSubmitButtonClicked");
-		Assert.Equal("OverviewPanel", player.Panel);
-		Assert.Equal(1, (int)player.Static("MoPubAndroid", "InterstitialsShown"));
+		string shown = player.Run("tap OnPlayButtonClicked", "tap OnFinishedButtonClicked", "tap OnSubmitButtonClicked", "show");
+		Assert.StartsWith("panel: OverviewPanel", shown);
+		Assert.Contains("  ad: interstitial\n", shown);
+		Assert.DoesNotContain("ad: interstitial", player.Run("wait 1", "show"));
 	}
 }

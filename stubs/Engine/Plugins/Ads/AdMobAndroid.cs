@@ -1,6 +1,6 @@
 // Stand-in for the Prime31 AdMob plugin's AdMobAndroid (no ads are served here): the banner calls AdManager
 // makes, kept as state. createBanner fills a frame later (AdMobAndroidManager.receivedAdEvent); hide and
-// destroy only change the state, which tests read through the Is… properties.
+// destroy only change the state, which the player's show and tests read through the Is… properties.
 public enum AdMobAndroidAd
 {
 	BANNER

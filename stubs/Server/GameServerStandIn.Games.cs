@@ -331,13 +331,20 @@ namespace GameServer
             return WithUpdate(Success, g, 0);
         }
 
+        // The active game the form names, with the user's index in it; else the status that refuses the request.
+        JObject ActiveGame(User user, NameValueCollection f, out Game g, out int me)
+        {
+            g = GameById(f["gameId"]);
+            me = g == null ? -1 : PlayerIndex(g, user);
+            if (g == null) return Status(GameNotFound);
+            if (me < 0) return Status(UserNotInGame);
+            return g.Active ? null : Status(GameIsInactive);
+        }
+
         JObject TakeTurn(User user, NameValueCollection f)
         {
-            Game g = GameById(f["gameId"]);
-            if (g == null) return Status(GameNotFound);
-            int me = PlayerIndex(g, user);
-            if (me < 0) return Status(UserNotInGame);
-            if (!g.Active) return Status(GameIsInactive);
+            JObject refused = ActiveGame(user, f, out Game g, out int me);
+            if (refused != null) return refused;
             int after = IntField(f, "actionId", 0);
             var answer = new JObject { ["status"] = Success, ["numTokens"] = user.Tokens };
 
@@ -383,11 +390,8 @@ namespace GameServer
 
         JObject SendGameChat(User user, NameValueCollection f)
         {
-            Game g = GameById(f["gameId"]);
-            if (g == null) return Status(GameNotFound);
-            int me = PlayerIndex(g, user);
-            if (me < 0) return Status(UserNotInGame);
-            if (!g.Active) return Status(GameIsInactive);
+            JObject refused = ActiveGame(user, f, out Game g, out int me);
+            if (refused != null) return refused;
             string message = f["message"];
             if (string.IsNullOrWhiteSpace(message)) return Status(InvalidRequest);
             Append(g, me, ActMessage, 0, message);
@@ -435,11 +439,8 @@ namespace GameServer
 
         JObject Resign(User user, NameValueCollection f)
         {
-            Game g = GameById(f["gameId"]);
-            if (g == null) return Status(GameNotFound);
-            int me = PlayerIndex(g, user);
-            if (me < 0) return Status(UserNotInGame);
-            if (!g.Active) return Status(GameIsInactive);
+            JObject refused = ActiveGame(user, f, out Game g, out int me);
+            if (refused != null) return refused;
             var changes = new List<(int, int)> { (me, Resigned) };
             for (int i = 0; i < g.Players.Count; i++) if (i != me) changes.Add((i, Won));
             SetStatuses(g, me, changes.ToArray());
@@ -450,11 +451,8 @@ namespace GameServer
 
         JObject DeclineInvitation(User user, NameValueCollection f)
         {
-            Game g = GameById(f["gameId"]);
-            if (g == null) return Status(GameNotFound);
-            int me = PlayerIndex(g, user);
-            if (me < 0) return Status(UserNotInGame);
-            if (!g.Active) return Status(GameIsInactive);
+            JObject refused = ActiveGame(user, f, out Game g, out int me);
+            if (refused != null) return refused;
             int status = g.Players[me].Status;
             if (me == 0 || (status != WaitingToInvite && status != Invited)) return Status(UserNotInvited);
             SetStatuses(g, me, (me, DeclinedInvitation));

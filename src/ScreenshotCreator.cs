@@ -47,9 +47,9 @@ public class ScreenshotCreator : MonoBehaviour
 	/// <summary>
 	/// Fills the card with the round and the widget's category and answers, waits delay seconds (a
 	/// negative or zero delay waits one frame), reads the drawn card at the end of the frame and
-	/// writes its image to path. The engine encodes PNG only, so both formats are written as PNG (image readers go by
-	/// the content, not the ".jpg" name) and quality, the JPEG quality, is not used. The callback
-	/// always comes, on a later frame.
+	/// writes its image to path. The engine encodes PNG only, so both formats are written as PNG
+	/// (image readers go by the content, not the ".jpg" name) and quality, the JPEG quality, is not
+	/// used. The callback always comes, on a later frame.
 	/// </summary>
 	public void TakeScreenshot(int roundIndex, string requiredLetters, string bonusLetters, ScoreWidget widget,
 		float delay, float quality, ImageFormat format, string path, ScreenshotFinishedDelegate callback)
@@ -156,13 +156,14 @@ public class ScreenshotCreator : MonoBehaviour
 		Transform cardTransform = (null != m_card) ? m_card.transform : transform;
 		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(cardTransform);
 		Vector3 bottomLeft = cardTransform.localPosition + bounds.min;
+		float scale = FCGUI.ScaleFactor;
 
-		int width = Mathf.Max(1, Mathf.RoundToInt(bounds.size.x * FCGUI.ScaleFactor));
-		int height = Mathf.Max(1, Mathf.RoundToInt(bounds.size.y * FCGUI.ScaleFactor));
+		int width = Mathf.Max(1, Mathf.RoundToInt(bounds.size.x * scale));
+		int height = Mathf.Max(1, Mathf.RoundToInt(bounds.size.y * scale));
 
 		Texture2D texture = new Texture2D(width, height);
-		texture.ReadPixels(new Rect(Screen.width / 2.0f + bottomLeft.x * FCGUI.ScaleFactor,
-			Screen.height / 2.0f + bottomLeft.y * FCGUI.ScaleFactor, width, height), 0, 0);
+		texture.ReadPixels(new Rect(Screen.width / 2.0f + bottomLeft.x * scale,
+			Screen.height / 2.0f + bottomLeft.y * scale, width, height), 0, 0);
 		texture.Apply();
 		byte[] imageBytes = texture.EncodeToPNG();
 		Destroy(texture);

@@ -249,7 +249,8 @@ public class PlayerSession
 		{
 			return method + ": the button is hidden\n";
 		}
-		if (button != null && button.GetComponent<UIButton>() != null && !button.GetComponent<UIButton>().isEnabled)
+		UIButton uiButton = button != null ? button.GetComponent<UIButton>() : null;
+		if (uiButton != null && !uiButton.isEnabled)
 		{
 			return method + ": the button is not enabled\n";
 		}

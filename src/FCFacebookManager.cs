@@ -228,7 +228,7 @@ public class FCFacebookManager : MonoBehaviour
 		for (int i = 0, iMax = permissions.Length; i < iMax; i++)
 		{
 			bool contains = false;
-			for (int j = 0, jMax = currentPermissions.Length; j < jMax; j++)
+			for (int j = 0, jMax = (currentPermissions == null ? 0 : currentPermissions.Length); j < jMax; j++)
 			{
 				if (permissions[i].Equals(currentPermissions[j]))
 				{
@@ -706,14 +706,19 @@ public class FCFacebookManager : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 		
-		entry.m_profilePictureTexture = www.texture;
-
-		if (m_cacheEntryUpdatedDelegate != null)
+		// A failed download keeps the entry's texture and tells no listener.
+		if (string.IsNullOrEmpty(www.error))
 		{
-			// m_currentlyUpdatingId still names this entry, because the queue stays held until
-			// UpdateEntryFinished below.
-			m_cacheEntryUpdatedDelegate(m_currentlyUpdatingId, entry);
+			entry.m_profilePictureTexture = www.texture;
+
+			if (m_cacheEntryUpdatedDelegate != null)
+			{
+				// m_currentlyUpdatingId still names this entry, because the queue stays held until
+				// UpdateEntryFinished below.
+				m_cacheEntryUpdatedDelegate(m_currentlyUpdatingId, entry);
+			}
 		}
+		www.Dispose();
 		
 		UpdateEntryFinished();
 	}

@@ -95,11 +95,15 @@ public class SocialCoreGameData
 				FCUtility.Log("nextActionId = " + nextActionId + ", gameUpdate.actionStartId = " + gameUpdate.actionStartId);
 				FCUtility.Log("offset = " + offset);
 				
-				// This is set before the actions run, so the handlers already see the new end id.
-				m_actionId = gameUpdate.actionEndId;
-				
-				// Get the range
-				ApplyGameActions(gameUpdate.actionUpdates.GetRange(offset, gameUpdate.actionUpdates.Count - offset), isExistingGame, allowRecentlyFinished);
+				// An update that ends before the next action holds nothing new and is ignored whole.
+				if (gameUpdate.actionEndId >= nextActionId)
+				{
+					// This is set before the actions run, so the handlers already see the new end id.
+					m_actionId = gameUpdate.actionEndId;
+					
+					// Get the range
+					ApplyGameActions(gameUpdate.actionUpdates.GetRange(offset, gameUpdate.actionUpdates.Count - offset), isExistingGame, allowRecentlyFinished);
+				}
 			}
 			else
 			{

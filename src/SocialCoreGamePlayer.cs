@@ -24,15 +24,15 @@ public class SocialCoreGamePlayer
 	}
 
 	/// <summary>
-	/// Every value is written in quotes, a null field becomes an empty string, and the status is
+	/// Every value is written escaped in quotes, a null field becomes an empty string, and the status is
 	/// written as the enum's name.
 	/// </summary>
 	public string ToJsonString()
 	{
-		string str = "{\"m_playerId\":\"" + m_playerId + "\",";
-		str += "\"m_userId\":\"" + m_userId + "\",";
-		str += "\"m_facebookId\":\"" + m_facebookId + "\",";
-		str += "\"m_displayName\":\"" + m_displayName + "\",";
+		string str = "{\"m_playerId\":\"" + FCUtility.EscapeJson(m_playerId) + "\",";
+		str += "\"m_userId\":\"" + FCUtility.EscapeJson(m_userId) + "\",";
+		str += "\"m_facebookId\":\"" + FCUtility.EscapeJson(m_facebookId) + "\",";
+		str += "\"m_displayName\":\"" + FCUtility.EscapeJson(m_displayName) + "\",";
 		str += "\"m_playerStatus\":\"" + m_playerStatus + "\"}";
 		return str;
 	}

@@ -1,5 +1,5 @@
 // The rules the game's jobs rest on: WKGameData's step order and scores from the actions the server sends,
-// SocialCoreGameData.ApplyGameUpdate's ordering of updates, and the pending-action store.
+// SocialCoreGameData.ApplyGameUpdate's ordering of updates, the saved game's JSON, and the pending-action store.
 public class GameRulesTests : IClassFixture<ServerFixture>
 {
 	private const string PLAYERS = "[{\"playerId\":\"0\",\"userId\":\"1\",\"displayName\":\"ann\",\"playerStatus\":5}," +
@@ -118,6 +118,21 @@ public class GameRulesTests : IClassFixture<ServerFixture>
 		Assert.Equal(5, game.m_actionId);
 		Assert.Equal(2, game.m_messages.Count);
 		Assert.Equal(7, game.m_turnId);
+
+		// a repeat of updates already applied changes nothing
+		game.ApplyGameUpdate(Update(2, chat, chat), true, false);
+		Assert.Equal(5, game.m_actionId);
+		Assert.Equal(2, game.m_messages.Count);
+	}
+
+	[Fact]
+	public void ASavedGameReadsBackWithAQuoteOrBackslashInAName()
+	{
+		WKGameData game = Game("0");
+		game.m_players["1"].m_displayName = "bo\"b\\";
+		WKGameData read = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<WKGameData>(game.ToJsonString());
+		Assert.Equal("bo\"b\\", read.m_players["1"].m_displayName);
+		Assert.Equal(SocialCorePlayerStatus.Invited, read.m_players["1"].m_playerStatus);
 	}
 
 	[Fact]

@@ -99,10 +99,11 @@ public class DisplayMetrics : MonoBehaviour
   // Pulls the current screen's dpi
   private static void Initialize()
   {
-    // Falls back to 160 dpi if the Android lookup below does not replace it. The lookup reads
+    // Falls back to 160 dpi off Android, where the lookup below does not run. The lookup reads
     // densityDpi through Unity's Java bridge.
     float dpi = s_baseDpi;
 
+    if (Application.platform == RuntimePlatform.Android)
     using (AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
     {
       using (AndroidJavaClass displayMetricsClass = new AndroidJavaClass("android.util.DisplayMetrics"))

@@ -22,8 +22,6 @@ public class HeaderPanel : MonoBehaviour
     private float m_currentHeight;
     
     private List<FadeGroup> m_activeFadeGroups;
-    private List<FadeGroup> m_fadeInGroups;
-    private List<FadeGroup> m_fadeOutGroups;
 
     public class Sizes
     {
@@ -46,8 +44,6 @@ public class HeaderPanel : MonoBehaviour
         SetPanelHeight(Sizes.GameList, 0.0f, true);
         
         m_activeFadeGroups = new List<FadeGroup>();
-        m_fadeInGroups = new List<FadeGroup>();
-        m_fadeOutGroups = new List<FadeGroup>();
     }
     
     public void SetGradientEnabled(bool enabled)
@@ -64,7 +60,7 @@ public class HeaderPanel : MonoBehaviour
     
     public void SetPanelHeight(float panelHeight, float duration, bool forceUpdate)
     {
-        StartCoroutine(SetPanelHeightCoroutine(panelHeight, duration, false));
+        StartCoroutine(SetPanelHeightCoroutine(panelHeight, duration, forceUpdate));
     }
     
     IEnumerator SetPanelHeightCoroutine(float panelHeight, float duration, bool forceUpdate)
@@ -107,7 +103,7 @@ public class HeaderPanel : MonoBehaviour
         }
         
         //Ensure objects end up in the proper place
-        float borderDelta = Mathf.Round(endBorderPosition.y - borderTransform.localPosition.y);
+        float borderDelta = Mathf.Round(borderTransform.localPosition.y - endBorderPosition.y);
         gradientTransform.localScale = endGradientScale;
         borderTransform.localPosition = endBorderPosition;
         // Per-frame steps do not add up exactly to the difference, so final values are set
@@ -173,19 +169,18 @@ public class HeaderPanel : MonoBehaviour
         {
             duration = 0.0f;
         }
-        m_fadeInGroups.Clear();
-        m_fadeOutGroups.Clear();
-        
-        m_fadeOutGroups.AddRange(m_activeFadeGroups);
+        // Each fade keeps its own lists, so a fade started while another runs leaves that one's alone.
+        List<FadeGroup> fadeInGroups = new List<FadeGroup>();
+        List<FadeGroup> fadeOutGroups = new List<FadeGroup>(m_activeFadeGroups);
         
         for(int i = 0, limit = fadeGroups.Length; i < limit; ++i)
         {
             FadeGroup group = fadeGroups[i];
-            if(m_fadeOutGroups.Contains(group))
+            if(fadeOutGroups.Contains(group))
             {
                 //We started out active, it can stay active
                 //But we shouldn't fade it out
-                m_fadeOutGroups.Remove(group);
+                fadeOutGroups.Remove(group);
                 continue;
             }
             
@@ -194,14 +189,14 @@ public class HeaderPanel : MonoBehaviour
             if(group.gameObject.active)
             {
                 //Already active, so it doesn't need to fade in
-                m_fadeOutGroups.Remove(group);
+                fadeOutGroups.Remove(group);
                 continue;
             }
             
             //Finally, actually doing something
             group.gameObject.SetActiveRecursively(true);
             group.SetAlpha(0.0f);
-            m_fadeInGroups.Add(group);
+            fadeInGroups.Add(group);
         }
         
         // An instant fade has zero duration. The resulting infinite speed is never used because
@@ -209,8 +204,8 @@ public class HeaderPanel : MonoBehaviour
         float speed = 1.0f / duration;
         float elapsedTime = 0.0f;
         
-        int numFadeInGroups = m_fadeInGroups.Count;
-        int numFadeOutGroups = m_fadeOutGroups.Count;
+        int numFadeInGroups = fadeInGroups.Count;
+        int numFadeOutGroups = fadeOutGroups.Count;
         // In Unity a coroutine runs synchronously up to its first yield, so an instant fade
         // finishes inside the StartCoroutine call.
         if(!instant)
@@ -225,11 +220,11 @@ public class HeaderPanel : MonoBehaviour
             
             for(int i = 0; i < numFadeInGroups; ++i)
             {
-                m_fadeInGroups[i].AddAlpha(delta);
+                fadeInGroups[i].AddAlpha(delta);
             }
             for(int i = 0; i < numFadeOutGroups; ++i)
             {
-                m_fadeOutGroups[i].AddAlpha(-delta);
+                fadeOutGroups[i].AddAlpha(-delta);
             }
             
             yield return 0;
@@ -239,16 +234,16 @@ public class HeaderPanel : MonoBehaviour
         // Snaps to exact alpha, since frame steps rarely land on 0 or 1.
         for(int i = 0; i < numFadeInGroups; ++i)
         {
-            FadeGroup group = m_fadeInGroups[i];
+            FadeGroup group = fadeInGroups[i];
             group.SetAlpha(1.0f);
             m_activeFadeGroups.Add(group);
         }
         
         for(int i = 0; i < numFadeOutGroups; ++i)
         {
-            FadeGroup group = m_fadeOutGroups[i];
+            FadeGroup group = fadeOutGroups[i];
 			group.SetAlpha(0.0f);
-            m_fadeOutGroups[i].gameObject.SetActiveRecursively(false);
+            fadeOutGroups[i].gameObject.SetActiveRecursively(false);
             m_activeFadeGroups.Remove(group);
         }
     }

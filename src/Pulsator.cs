@@ -233,7 +233,7 @@ public class Pulsator : MonoBehaviour
         }
         
         float time = Time.time - this.m_startTime;
-        float pingpong = Mathf.PingPong(time, this.m_halfPulseDuration); 
+        float pingpong = Mathf.PingPong(time, this.m_halfPulseDuration) / this.m_halfPulseDuration;
         
         this.m_transform.localScale = Vector3.Lerp(this.m_originalScale, this.m_targetScale, pingpong);
         

@@ -96,14 +96,23 @@ public class SceneBuilder
 		{ "SettingsPanel.m_passwordLabel", "OnPasswordPulsatorFinished" },
 	};
 
-	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read;
-	// the time's-up label's text; the game-list row's colour tween tells its row when it ends.
+	// Values the scene's inspector gives, by holder type and field: the chat button pulses until its chat is read,
+	// the timer until it is reset, a time bonus once; the time's-up label's text; the game-list row's colour tween
+	// tells its row when it ends.
 	private static readonly Dictionary<string, Action<Component>> s_settings = new Dictionary<string, Action<Component>>
 	{
 		{ "TimesUpWidget.m_label", c => ((UILabel)c).text = "Time's up!" },
-		{ "ChatButton.m_pulsator", c => { Pulsator p = (Pulsator)c; p.m_style = Pulsator.PulseStyle.Loop; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); } },
+		{ "ChatButton.m_pulsator", Pulse(Pulsator.PulseStyle.Loop) },
+		{ "GameTimer.m_pulsator", Pulse(Pulsator.PulseStyle.Loop) },
+		{ "SubmitCompleteAnswersPanel.m_pulsator", Pulse(Pulsator.PulseStyle.OneShot) },
+		{ "SubmitIncompleteAnswersPanel.m_pulsator", Pulse(Pulsator.PulseStyle.OneShot) },
 		{ "GameListButton.m_colorTween", c => { ColorTween t = (ColorTween)c; t.m_notificationTarget = c.transform.parent.gameObject; t.m_notificationMessage = "OnColorTweenFinished"; } },
 	};
+
+	private static Action<Component> Pulse(Pulsator.PulseStyle style)
+	{
+		return c => { Pulsator p = (Pulsator)c; p.m_style = style; p.m_numberOfPulses = 1; p.m_secondsPerPulse = 1f; p.m_maxScale = new Vector3(1.1f, 1.1f, 1f); };
+	}
 
 	// Fields (by name, or holder type.field) whose object sits under another field's object of the same holder, as
 	// in the scene (a checkmark in its box, a caption on its button, the share card's parts on the card).

@@ -57,9 +57,6 @@ public class ScoreHeaderWidget : MonoBehaviour
 
 		// Populate the score labels for their scores, positioning them next to the name label.
 		// we also need to expand the background sprite and move most contents to make the number of digits in the score fit
-		m_cachedYourScoreWidth = FCGUI.GetWidgetSize(m_yourScoreLabel).x;
-		m_cachedTheirScoreWidth = FCGUI.GetWidgetSize(m_theirScoreLabel).x;
-
 		// calculate your score if you're on the review panel - otherwise use your saved score
 		string yourScoreString = "" + (gameRound.m_yourScore == -1 ?
 			FCUtility.CalculateScore(roundIndex, gameRound.m_yourAnswers, null, null, gameRound.m_requiredLetters,
@@ -86,6 +83,8 @@ public class ScoreHeaderWidget : MonoBehaviour
 
 		m_yourScoreLabel.text = yourScoreString;
 		m_theirScoreLabel.text = theirScoreString;
+		m_cachedYourScoreWidth = FCGUI.GetWidgetSize(m_yourScoreLabel).x;
+		m_cachedTheirScoreWidth = FCGUI.GetWidgetSize(m_theirScoreLabel).x;
 
 		// we need to calculate the width of the number in the low digit score to verify that the score widget is the correct size
 		float newExtraWidth = Mathf.Max(m_cachedYourScoreWidth, m_cachedTheirScoreWidth) - oldExtraWidth;

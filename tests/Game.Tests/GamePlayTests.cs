@@ -1,4 +1,5 @@
 using System.Buffers.Binary;
+using System.Reflection;
 using GameServer;
 
 // The game's jobs as two players type them against one server stand-in: answering, reviewing and
@@ -189,6 +190,10 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		Assert.Equal(4, points.Count);
 		Assert.Equal(new[] { "" + yours }, Shown(shown, "m_yourScoreLabel"));
 		Assert.Equal(new[] { "" + theirs }, Shown(shown, "m_theirScoreLabel"));
+		// the scores' background grew to hold the scores written into it
+		dynamic header = host.ActivePanel.GetType().GetField("m_headerWidget", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.ActivePanel);
+		Func<object, float> width = widget => ((dynamic)host.Game.GetType("FCGUI").GetMethod("GetWidgetSize").Invoke(null, new[] { widget })).x;
+		Assert.True(header.m_scoreBackgroundSprite.transform.localScale.x >= Math.Max(width(header.m_yourScoreLabel), width(header.m_theirScoreLabel)));
 		Assert.Equal(new[] { "" + yours, "-", "-", "" + yours }, Shown(overview, "m_youLabel"));
 		Assert.Equal(new[] { "" + theirs, "-", "-", "" + theirs }, Shown(overview, "m_themLabel"));
 	}

@@ -322,8 +322,8 @@ public class AnswerPanel : TransitionPanel
 		m_submitButton.GetComponent<PixelPerfectWrapper>().MakePixelPerfect();
 
 		Bounds submitButtonBounds = NGUIMath.CalculateRelativeWidgetBounds(m_submitButton);
-		// The spacer sits the button's height plus the bottom padding below submitButtonTop.
-		m_emptySpriteBottom.localPosition = new Vector3(0.0f, submitButtonTop - submitButtonBounds.size.y - m_scrollBottomPadding, 0.0f);
+		// The spacer sits the button's top padding, its height and the bottom padding below submitButtonTop.
+		m_emptySpriteBottom.localPosition = new Vector3(0.0f, submitButtonTop - m_submitButtonTopPadding - submitButtonBounds.size.y - m_scrollBottomPadding, 0.0f);
 		m_emptySpriteBottom.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 	}
 

@@ -21,7 +21,7 @@ public class AsyncProgressIndicator : MonoBehaviour
 		}
 
 		// Matches an update already in progress when the component is enabled.
-		if (socialCoreManager.IsUpdatingGameData())
+		if (null != socialCoreManager && socialCoreManager.IsUpdatingGameData())
 		{
 			EnableSpinner();
 		}

@@ -96,7 +96,7 @@ public class CategoryWidget : CategoryWidgetBase
         m_answerInput.enabled = false;
         m_answerInputLabel.text = m_lastValidatedString;
 
-        if (UICamera.selectedObject == m_answerInput)
+        if (UICamera.selectedObject == m_answerInput.gameObject)
         {
             UICamera.selectedObject = null;
         }

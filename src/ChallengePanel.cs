@@ -261,7 +261,7 @@ public class ChallengePanel : TransitionPanel
 		m_submitButton.GetComponent<PixelPerfectWrapper>().MakePixelPerfect();
 		Bounds submitButtonBounds = NGUIMath.CalculateRelativeWidgetBounds(m_submitButton);
 
-		m_emptySpriteBottom.localPosition = new Vector3(0f, emptySpriteYPos - submitButtonBounds.size.y - m_scrollBottomPadding, 0f);
+		m_emptySpriteBottom.localPosition = new Vector3(0f, emptySpriteYPos - m_submitButtonTopPadding - submitButtonBounds.size.y - m_scrollBottomPadding, 0f);
 		m_emptySpriteBottom.localScale = new Vector3(1f, 1f, 1f);
 	}
 

@@ -266,7 +266,7 @@ public class ReviewPanel : TransitionPanel
 		m_submitButton.GetComponent<PixelPerfectWrapper>().MakePixelPerfect();
 
 		Bounds submitBounds = NGUIMath.CalculateRelativeWidgetBounds(m_submitButton);
-		m_emptySpriteBottom.localPosition = new Vector3(0.0f, submitTop - submitBounds.size.y - m_scrollBottomPadding, 0.0f);
+		m_emptySpriteBottom.localPosition = new Vector3(0.0f, submitTop - m_submitButtonTopPadding - submitBounds.size.y - m_scrollBottomPadding, 0.0f);
 		m_emptySpriteBottom.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 	}
 

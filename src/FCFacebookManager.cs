@@ -718,6 +718,12 @@ public class FCFacebookManager : MonoBehaviour
 				m_cacheEntryUpdatedDelegate(m_currentlyUpdatingId, entry);
 			}
 		}
+		else
+		{
+			// The address is forgotten too, so it is not saved with the old picture and the next
+			// refresh downloads it again.
+			entry.m_profilePictureURL = null;
+		}
 		www.Dispose();
 		
 		UpdateEntryFinished();

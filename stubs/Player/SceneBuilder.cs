@@ -363,9 +363,7 @@ public class SceneBuilder
 			Pulsator row = (Pulsator)Child(holder, name + "Row", typeof(Pulsator), inPrefab, depth);
 			row.m_notificationTarget = holder.gameObject;
 			row.m_notificationMessage = finished;
-			row.m_numberOfPulses = 1;
-			row.m_secondsPerPulse = 1f;
-			row.m_maxScale = new Vector3(1.1f, 1.1f, 1f);
+			Pulse(Pulsator.PulseStyle.OneShot)(row);
 			return Child(row, name, type, inPrefab, depth + 1);
 		}
 		return Child(holder, name, type, inPrefab, depth);

@@ -18,11 +18,11 @@ public class AboutCategoricalPanel : TransitionPanel
         m_draggablePanel = draggablePanel;
 
         // This will position the scrollbar to what the designer sees in ngui
-        m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(68f, 0.0f);
+        m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(HeaderPanel.Sizes.Small, 0.0f);
 
         // The 68 is the fixed header height, also used for the scrollbar and in SetPanelHeight;
         // keep all four equal so scrolled content stops just below the header.
-        draggablePanel.boundTopOffset = 68f + m_topPadding;
+        draggablePanel.boundTopOffset = HeaderPanel.Sizes.Small + m_topPadding;
         draggablePanel.boundBottomOffset = m_bottomPadding;
         Vector3 p = m_layout.transform.localPosition;
         // Puts the top of the layout under the header: with ScreenTop 480 and padding 12, y = 480
@@ -50,7 +50,7 @@ public class AboutCategoricalPanel : TransitionPanel
 
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68f);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
         m_titleText.SetText("about");
     }
 }

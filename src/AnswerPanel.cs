@@ -70,7 +70,7 @@ public class AnswerPanel : TransitionPanel
 	{
 		// The first round's header is 14 units shorter (94 vs 108). The header line size and the
 		// timer anchor offset move by the same 14.
-		return (m_roundIndex == 0) ? 94.0f : 108.0f;
+		return (m_roundIndex == 0) ? HeaderPanel.Sizes.Large : HeaderPanel.Sizes.LargeWithMultipliers;
 	}
 
 	public float GetHeaderLineSize()

@@ -6,7 +6,7 @@ public class CategorySuggestionSuccessPanel : TransitionPanel
 
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68.0f);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }
 
     public void OnOkayButtonClicked()

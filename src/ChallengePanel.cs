@@ -61,7 +61,7 @@ public class ChallengePanel : TransitionPanel
 
 		// 68 is the header height; the same value is passed to SetPanelHeight and used in
 		// PopulatePanel.
-		m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(68f, 0f);
+		m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(HeaderPanel.Sizes.Small, 0f);
 	}
 
 	protected override void OnPanelActivated()
@@ -88,7 +88,7 @@ public class ChallengePanel : TransitionPanel
 	{
 		// there's a small frame-lag between setting the header's panel height and calculating the screenTop so
 		// we need to set the panel's height before hand to guarantee that the headerWidget's position is correct
-		m_headerPanel.SetPanelHeight(68f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 	}
 
 	protected override void OnTransitionFinished()
@@ -238,7 +238,7 @@ public class ChallengePanel : TransitionPanel
 
 		// Example: with ScreenTop 480 and padding 20, the header sits at 480 - 68 - 20 = 392. The
 		// layout starts below the header's measured height and its bottom padding.
-		float headerSpriteYPos = FCGUI.ScreenTop - 68f - m_scrollTopPadding;
+		float headerSpriteYPos = FCGUI.ScreenTop - HeaderPanel.Sizes.Small - m_scrollTopPadding;
 
 		m_headerWidget.transform.localPosition = new Vector3(0f, headerSpriteYPos, 0f);
 		Bounds headerSpriteBounds = NGUIMath.CalculateRelativeWidgetBounds(m_headerWidget);
@@ -467,7 +467,7 @@ public class ChallengePanel : TransitionPanel
 		FCUtility.Log("Finished serializing SubmitChallenges data");
 
 		// store in advance in case we have to queue this action
-		int actionType = 5;
+		int actionType = WKActionType.ChallengeResponse;
 		// Built before sending so that a failed send can be queued and retried by
 		// SendPendingAction. The token count is always 0.
 		m_pendingAction = new WKPendingAction(m_gameData.m_gameId, m_gameData.m_turnId, actionType, actionJson, 0);

@@ -7,7 +7,7 @@ public class ChallengeResponseRequiredPanel : TransitionPanel
 	{
 		// there's a small frame-lag between setting the header's panel height and calculating the screenTop so
 		// we need to set the panel's height before hand to guarantee that the headerWidget's position is correct
-		m_headerPanel.SetPanelHeight(68f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 	}
 
 	public void OnOkayButtonClicked()

@@ -14,7 +14,7 @@ public class ChangeInitialUsernamePanel : TransitionPanel
 
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68.0f);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
         m_titleText.SetText("choose a username");
     }
 

@@ -84,7 +84,7 @@ public class ChatPanel : TransitionPanel
         }
 
         // The way topLeftSquare works, these are overridden when the panel transitions.
-        m_headerPanelHeight = 68.0f;
+        m_headerPanelHeight = HeaderPanel.Sizes.Small;
         Bounds inputBackgroundBounds = NGUIMath.CalculateRelativeWidgetBounds(m_inputPanelBackground.transform);
         float inputPanelBackgroundHeight = inputBackgroundBounds.size.y;
 
@@ -180,7 +180,7 @@ public class ChatPanel : TransitionPanel
 
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68.0f);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
         m_titleText.SetText("chat");
     }
 

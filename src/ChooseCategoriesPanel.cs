@@ -37,13 +37,13 @@ public class ChooseCategoriesPanel : TransitionPanel
     UIDraggablePanel draggablePanel = m_uiPanel.GetComponent<UIDraggablePanel>();
 
     m_draggablePanel = draggablePanel;
-    m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(68f, 0f);
+    m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(HeaderPanel.Sizes.Small, 0f);
     
-    draggablePanel.boundTopOffset = 68f + m_topPadding;
+    draggablePanel.boundTopOffset = HeaderPanel.Sizes.Small + m_topPadding;
     draggablePanel.boundBottomOffset = m_bottomPadding;
     
     Vector3 pos = m_layout.transform.localPosition;
-    pos.y = FCGUI.ScreenTop - (68f + m_topPadding);
+    pos.y = FCGUI.ScreenTop - (HeaderPanel.Sizes.Small + m_topPadding);
     m_layout.transform.localPosition = pos;
   }
 
@@ -96,7 +96,7 @@ public class ChooseCategoriesPanel : TransitionPanel
   
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
 
   /// <summary>

@@ -72,7 +72,7 @@ public class ConfirmFacebookGamePanel : TransitionPanel
 
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
 
   public void OnStartGameButtonClicked()

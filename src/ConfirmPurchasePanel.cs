@@ -17,7 +17,7 @@ public class ConfirmPurchasePanel : TransitionPanel
 
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
 
   /// <summary>

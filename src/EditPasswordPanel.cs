@@ -19,7 +19,7 @@ public class EditPasswordPanel : TransitionPanel
   
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
 
   public void OnChangeButtonClicked()

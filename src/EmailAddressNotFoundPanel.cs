@@ -5,7 +5,7 @@ public class EmailAddressNotFoundPanel : TransitionPanel
 {
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
 
   public void OnOkayButtonClicked()

@@ -17,7 +17,7 @@ public class EnterEmailPanel : TransitionPanel
 
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
 
   public void OnPlayButtonClicked()

@@ -31,7 +31,7 @@ public class EnterPasswordPanel : TransitionPanel
 
 	protected override void OnTransitionStarting()
 	{
-		m_headerPanel.SetPanelHeight(68.0f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 	}
 
 	public void OnPlayButtonClicked()
@@ -113,7 +113,7 @@ public class EnterPasswordPanel : TransitionPanel
 	{
 		FCFacebookManager fbMan = FCFacebookManager.GetInstance();
 		string[] permissions = { "email" };
-		fbMan.LoginWithReadPermissions(permissions, BuildSettings.FacebookUrlSchemeSuffix, 30, 
+		fbMan.LoginWithReadPermissions(permissions, BuildSettings.FacebookUrlSchemeSuffix, FCFacebookManager.DEFAULT_REQUEST_TIMEOUT, 
 			OnFacebookLogin);
 	}
 

@@ -307,23 +307,23 @@ public class GameListButton : GameListEntry
         // set the status prefix
         string statusPrefix = "Last move: ";
         // Status codes map to result prefixes. Any other code shows "Last move: ".
-        if ( gameStatus == 1 ||
-             gameStatus == 4 ||
-             gameStatus == 6 )
+        if ( gameStatus == WKGameData.WKGameStatus.YouWon ||
+             gameStatus == WKGameData.WKGameStatus.OpponentResigned ||
+             gameStatus == WKGameData.WKGameStatus.OpponentDeclined )
         {
             // The colour tags are NGUI [RRGGBB]…[-] markup.
             statusPrefix = "[000000]You won[-]: ";
         }
-        else if ( gameStatus == 2 || 
-                  gameStatus == 5 )
+        else if ( gameStatus == WKGameData.WKGameStatus.YouLost || 
+                  gameStatus == WKGameData.WKGameStatus.YouResigned )
         {
             statusPrefix = "[C72E2E]You lost[-]: ";
         }
-        else if ( gameStatus == 3 )
+        else if ( gameStatus == WKGameData.WKGameStatus.TieGame )
         {
             statusPrefix = "Tie game: ";
         }
-        else if ( gameStatus == 7 )
+        else if ( gameStatus == WKGameData.WKGameStatus.YouDeclined )
         {
             statusPrefix = "You declined: ";
         }

@@ -29,7 +29,7 @@ public class IAPShopPanel : TransitionPanel
 
 		// 68 is the header height, matching OnTransitionStarting.
 		Vector3 position = m_layout.transform.localPosition;
-		position.y = FCGUI.ScreenTop - (68f + m_topPadding);
+		position.y = FCGUI.ScreenTop - (HeaderPanel.Sizes.Small + m_topPadding);
 		m_layout.transform.localPosition = position;
 	}
 	//------------------------------------------------------------------------------
@@ -45,7 +45,7 @@ public class IAPShopPanel : TransitionPanel
 	//------------------------------------------------------------------------------
 	protected override void OnTransitionStarting()
 	{
-		m_headerPanel.SetPanelHeight(68f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 		m_titleText.SetText("tokens");
 	}
 	//------------------------------------------------------------------------------

@@ -8,7 +8,7 @@ public class LinkedToDifferentAccountPanel : TransitionPanel
 	protected override void OnTransitionStarting()
 	{
 		// Sets this panel's header height as the incoming pan starts.
-		m_headerPanel.SetPanelHeight(68.0f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 	}
 	
 	// Button Event Methods

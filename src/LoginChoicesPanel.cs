@@ -17,7 +17,7 @@ public class LoginChoicesPanel : TransitionPanel
 
 	protected override void OnTransitionStarting()
 	{
-		m_headerPanel.SetPanelHeight(68.0f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 	}
 
 	// Button Event Methods

@@ -70,7 +70,7 @@ public class RematchPanel : TransitionPanel {
 
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }
 
     public void OnRematchButtonClicked()

@@ -17,7 +17,7 @@ public class ResetPasswordPanel : TransitionPanel {
 
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }
 
     public void OnResetButtonClicked()

@@ -3,7 +3,7 @@ using UnityEngine;
 public class ResetPasswordSuccessPanel : TransitionPanel {
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }
 
     public void OnOkayButtonClicked()

@@ -79,7 +79,7 @@ public class ReviewPanel : TransitionPanel
 	// returns the size of the header - includes gap between header content and top of the screen
 	private float GetHeaderSize()
 	{
-		return m_roundIndex == 0 ? 88.0f : 100.0f;
+		return m_roundIndex == 0 ? HeaderPanel.Sizes.Medium : HeaderPanel.Sizes.MediumWithMultipliers;
 	}
 
 	#endregion

@@ -98,7 +98,7 @@ public class SceneController : MonoBehaviour
 
 		string[] readPermissions = new string[] {"email"};
 
-		facebookManager.LoginWithReadPermissions(readPermissions, BuildSettings.FacebookUrlSchemeSuffix, 30.0f, callback);
+		facebookManager.LoginWithReadPermissions(readPermissions, BuildSettings.FacebookUrlSchemeSuffix, FCFacebookManager.DEFAULT_REQUEST_TIMEOUT, callback);
 	}
 
 	private void OnFacebookAccountLogin(bool success, bool timedOut)

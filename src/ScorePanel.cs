@@ -69,7 +69,7 @@ public class ScorePanel : TransitionPanel {
         // Round 0 uses an 88-unit header and later rounds use 100. This one value sets the scroll
         // bar offset, the header panel height and the header's own position, so those three stay
         // aligned.
-        return m_roundIndex == 0 ? 88.0f : 100.0f;
+        return m_roundIndex == 0 ? HeaderPanel.Sizes.Medium : HeaderPanel.Sizes.MediumWithMultipliers;
     }
 
     private void ChooseHeaderWidget(WKGameRound gameRound) {

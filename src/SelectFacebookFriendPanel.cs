@@ -63,13 +63,13 @@ public class SelectFacebookFriendPanel : TransitionPanel
 		UIDraggablePanel draggablePanel = m_uiPanel.GetComponent<UIDraggablePanel>();
 		m_draggablePanel = draggablePanel;
 
-		m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(68f, 0f);
+		m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(HeaderPanel.Sizes.Small, 0f);
 
-		draggablePanel.boundTopOffset = 68f + m_topPadding;
+		draggablePanel.boundTopOffset = HeaderPanel.Sizes.Small + m_topPadding;
 		draggablePanel.boundBottomOffset = m_bottomPadding;
 
 		Vector3 position = m_layout.transform.localPosition;
-		position.y = FCGUI.ScreenTop - (68f + m_topPadding);
+		position.y = FCGUI.ScreenTop - (HeaderPanel.Sizes.Small + m_topPadding);
 		m_layout.transform.localPosition = position;
 	}
 
@@ -111,7 +111,7 @@ public class SelectFacebookFriendPanel : TransitionPanel
 
 	protected override void OnTransitionStarting()
 	{
-		m_headerPanel.SetPanelHeight(68f);
+		m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
 		m_titleText.SetText("friends");
 	}
 

@@ -101,12 +101,12 @@ public class SettingsPanel : TransitionPanel
     // NOTE: in future, this offset may not be constant - this assumption baked into two things:
     // 1. bottom limit of m_uiPanelDraggablePanelScript
     // 2. position of m_uiPanelMatchScrollBar;
-    m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(68f, 0);
+    m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(HeaderPanel.Sizes.Small, 0);
     
     // 68 is the header height, also used in OnTransitionStarting, for the scroll bar and for the
     // layout position below. All four must change together. With m_topPadding 10, scrolling stops
     // 78 units below the top.
-    draggablePanelScript.boundTopOffset = 68f + m_topPadding;
+    draggablePanelScript.boundTopOffset = HeaderPanel.Sizes.Small + m_topPadding;
     draggablePanelScript.boundBottomOffset = m_bottomPadding;
     
     // Set the positions of the items within the scrollable region so that
@@ -123,7 +123,7 @@ public class SettingsPanel : TransitionPanel
     Vector3 position = m_layout.transform.localPosition;
     // Places the layout's top just under the header plus padding, in the same units as the drag
     // bound above.
-    position.y = FCGUI.ScreenTop - (68f + m_topPadding);
+    position.y = FCGUI.ScreenTop - (HeaderPanel.Sizes.Small + m_topPadding);
     m_layout.transform.localPosition = position;
   }
   //------------------------------------------------------------------------------
@@ -259,7 +259,7 @@ public class SettingsPanel : TransitionPanel
   protected override void OnTransitionStarting()
   {
     // Same 68 header height as the scroll offsets in OnPanelInitialized.
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     m_titleText.SetText("settings");
   }
   //------------------------------------------------------------------------------
@@ -414,7 +414,7 @@ public class SettingsPanel : TransitionPanel
       
       facebookManager.LoginWithReadPermissions(permissions,
                                                BuildSettings.FacebookUrlSchemeSuffix,
-                                               30f,
+                                               FCFacebookManager.DEFAULT_REQUEST_TIMEOUT,
                                                OnFacebookLogin);
     }
   }
@@ -501,7 +501,7 @@ public class SettingsPanel : TransitionPanel
       
       facebookManager.ReauthorizeWithPublishPermissions(permissions,
                                                         FCFacebookDefaultAudience.Friends,
-                                                        30f,
+                                                        FCFacebookManager.DEFAULT_REQUEST_TIMEOUT,
                                                         OnFacebookReauthorization);
     }
   }

@@ -17,7 +17,7 @@ public class ShareImagePanel : TransitionPanel
   //------------------------------------------------------------------------------
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
   //------------------------------------------------------------------------------
   protected override void OnPanelInitialized()

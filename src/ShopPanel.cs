@@ -40,10 +40,10 @@ public class ShopPanel : TransitionPanel
     // NOTE: in future, this offset may not be constant - this assumption baked into two things:
     // 1. bottom limit of m_uiPanelDraggablePanelScript
     // 2. position of m_uiPanelMatchScrollBar;
-    m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(68f, 0);
+    m_scrollBar.GetComponent<ScrollBarPositioning>().UpdatePosition(HeaderPanel.Sizes.Small, 0);
     
     // 68 is the header height, matching OnTransitionStarting and the layout position below.
-    draggablePanelScript.boundTopOffset = 68f + m_topPadding;
+    draggablePanelScript.boundTopOffset = HeaderPanel.Sizes.Small + m_topPadding;
     draggablePanelScript.boundBottomOffset = m_bottomPadding;
     
     // Set the positions of the items within the scrollable region so that
@@ -56,7 +56,7 @@ public class ShopPanel : TransitionPanel
     }
     
     Vector3 position = m_layout.transform.localPosition;
-    position.y = FCGUI.ScreenTop - (68f + m_topPadding);
+    position.y = FCGUI.ScreenTop - (HeaderPanel.Sizes.Small + m_topPadding);
     m_layout.transform.localPosition = position;
   }
   //------------------------------------------------------------------------------
@@ -87,7 +87,7 @@ public class ShopPanel : TransitionPanel
   //------------------------------------------------------------------------------
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     m_titleText.SetText("shop");
   }
   //------------------------------------------------------------------------

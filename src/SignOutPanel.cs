@@ -15,7 +15,7 @@ public class SignOutPanel : TransitionPanel
   //------------------------------------------------------------------------------
   protected override void OnTransitionStarting()
   {
-    m_headerPanel.SetPanelHeight(68f);
+    m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
   }
   //------------------------------------------------------------------------------
   public void OnSignOutButtonClicked()

@@ -145,7 +145,7 @@ public class SocialCoreManager : MonoBehaviour
 		// Defaults when a key is missing or unparsable: account type -1, time offset 0, tokens 0,
 		// Facebook posting off.
 		if (Int32.TryParse(PlayerPrefs.GetString(PLAYER_PREFS_LOGGED_IN_ACCOUNT_TYPE_KEY, null), out m_loggedInAccountType) == false)
-			m_loggedInAccountType = -1;
+			m_loggedInAccountType = AccountType.Unknown;
 
 		if (Int64.TryParse(PlayerPrefs.GetString(PLAYER_PREFS_TIME_OFFSET_KEY, null), out m_timeOffset) == false)
 			m_timeOffset = 0;
@@ -534,7 +534,7 @@ public class SocialCoreManager : MonoBehaviour
 			{
 				if (callback != null)
 				{
-					callback(SocialCoreStatus.RequestTimedOut, null, -1, null, null);
+					callback(SocialCoreStatus.RequestTimedOut, null, AccountType.Unknown, null, null);
 				}
 				
 				yield break;
@@ -549,7 +549,7 @@ public class SocialCoreManager : MonoBehaviour
 		if (www.error != null)
 		{
 			if (callback != null)
-				callback(SocialCoreResponses.ParseWWWErrorCode(www.error), null, -1, null, null);
+				callback(SocialCoreResponses.ParseWWWErrorCode(www.error), null, AccountType.Unknown, null, null);
 			
 			yield break;
 		}
@@ -562,7 +562,7 @@ public class SocialCoreManager : MonoBehaviour
 		// Facebook sign-up (account type 1) that reports AccountAlreadyExists or Success, even
 		// without a token. The caller's callback fires either way with the raw status.
 		if (string.IsNullOrEmpty(response.authToken) == false ||
-			(facebookToken != null && response.accountType == 1 &&
+			(facebookToken != null && response.accountType == AccountType.Facebook &&
 			(response.status == SocialCoreStatus.AccountAlreadyExists || response.status == SocialCoreStatus.Success)))
 		{
 			// Check for errors before storing stuff away in player prefs
@@ -810,7 +810,7 @@ public class SocialCoreManager : MonoBehaviour
 
 		// Counts as using Facebook either through a Facebook account or through a linked id on
 		// another account type.
-		return m_loggedInAccountType == 1 || GetFacebookLinkEnabled();
+		return m_loggedInAccountType == AccountType.Facebook || GetFacebookLinkEnabled();
 	}
 
 	private string GetFacebookToken(bool skipUsingCheck)
@@ -836,7 +836,7 @@ public class SocialCoreManager : MonoBehaviour
 		// The time offset is not reset here, and its PlayerPrefs key is not deleted below.
 		m_authToken = null;
 		m_loggedInUserId = null;
-		m_loggedInAccountType = -1;
+		m_loggedInAccountType = AccountType.Unknown;
 		m_loggedInEmailAddress = null;
 		m_loggedInUsername = null;
 		m_loggedInPurchases = null;

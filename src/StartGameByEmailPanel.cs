@@ -20,7 +20,7 @@ public class StartGameByEmailPanel : TransitionPanel
 
     protected override void OnTransitionStarting()
     {
-        this.m_headerPanel.SetPanelHeight(68);
+        this.m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }
 
     public void ResetField()

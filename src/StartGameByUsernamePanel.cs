@@ -26,7 +26,7 @@ public class StartGameByUsernamePanel : TransitionPanel
     
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68f);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }   
     
     /// <summary>

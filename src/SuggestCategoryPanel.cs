@@ -12,7 +12,7 @@ public class SuggestCategoryPanel : TransitionPanel
     
     protected override void OnTransitionStarting()
     {
-        m_headerPanel.SetPanelHeight(68f);
+        m_headerPanel.SetPanelHeight(HeaderPanel.Sizes.Small);
     }
     
     /// <summary>

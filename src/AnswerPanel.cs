@@ -169,7 +169,7 @@ public class AnswerPanel : TransitionPanel
 			return false;
 		}
 
-		if ((int)WKActionType.Answer != pendingAction.m_actionType)
+		if (WKActionType.Answer != pendingAction.m_actionType)
 		{
 			return false;
 		}
@@ -181,7 +181,7 @@ public class AnswerPanel : TransitionPanel
 		// Kept so that a failed retry can be written back unchanged.
 		m_pendingAction = pendingAction;
 		SocialCoreManager.GetInstance().TakeTurn(pendingAction.m_gameId, pendingAction.m_turnId,
-			(int)WKActionType.Answer,
+			WKActionType.Answer,
 			pendingAction.m_actionData,
 			pendingAction.m_usedTokens,
 			OnTakeTurnResponse);
@@ -331,7 +331,7 @@ public class AnswerPanel : TransitionPanel
 	{
 		int count = m_categoryWidgets.Count;
 		string[] answers = new string[count];
-		for (int i = 0, count2 = count; i < count2; ++i)
+		for (int i = 0; i < count; ++i)
 		{
 			CategoryWidget categoryWidget = m_categoryWidgets[i];
 			// Invalid answers are sent as empty strings, so the array stays index-aligned with the
@@ -344,16 +344,16 @@ public class AnswerPanel : TransitionPanel
 
 	public int GetNumValidAnswers()
 	{
-		int count = 0;
-		for (int i = 0, count2 = m_categoryWidgets.Count; i < count2; ++i)
+		int numValidAnswers = 0;
+		for (int i = 0, count = m_categoryWidgets.Count; i < count; ++i)
 		{
 			if (m_categoryWidgets[i].IsAnswerValid())
 			{
-				count++;
+				numValidAnswers++;
 			}
 		}
 
-		return count;
+		return numValidAnswers;
 	}
 
 	public int GetNumCategories()
@@ -465,7 +465,7 @@ public class AnswerPanel : TransitionPanel
 	public WKPendingAction CreatePendingAction(string actionJson)
 	{
 		return new WKPendingAction(m_gameData.m_gameId, m_gameData.m_turnId,
-			(int)WKActionType.Answer,
+			WKActionType.Answer,
 			actionJson,
 			GetUsedTokens());
 	}
@@ -494,7 +494,7 @@ public class AnswerPanel : TransitionPanel
 		m_pendingAction = CreatePendingAction(actionJson);
 
 		SocialCoreManager.GetInstance().TakeTurn(m_gameData.m_gameId, m_gameData.m_turnId,
-			(int)WKActionType.Answer,
+			WKActionType.Answer,
 			actionJson,
 			GetUsedTokens(),
 			OnTakeTurnResponse);

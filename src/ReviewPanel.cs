@@ -148,8 +148,8 @@ public class ReviewPanel : TransitionPanel
 		}
 
 		// only submit challenges and continue game actions are resent from this panel
-		if (pendingAction.m_actionType != (int)WKActionType.ReviewWithChallenges &&
-			pendingAction.m_actionType != (int)WKActionType.Review)
+		if (pendingAction.m_actionType != WKActionType.ReviewWithChallenges &&
+			pendingAction.m_actionType != WKActionType.Review)
 		{
 			return false;
 		}
@@ -408,7 +408,7 @@ public class ReviewPanel : TransitionPanel
 		FCUtility.Log("Finished serializing SubmitChallenges data");
 
 		int actionType = (null == challenges ?
-		                  (int) WKActionType.Review : (int) WKActionType.ReviewWithChallenges);
+		                  WKActionType.Review : WKActionType.ReviewWithChallenges);
 
 		m_pendingAction = new WKPendingAction(m_gameData.m_gameId, m_gameData.m_turnId, actionType, actionJson, 0);
 		SocialCoreManager.GetInstance().TakeTurn(m_gameData.m_gameId, m_gameData.m_turnId,

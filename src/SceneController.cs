@@ -62,7 +62,7 @@ public class SceneController : MonoBehaviour
 		int accountType = socialCoreManager.GetLoggedInAccountType();
 
 		// if we're a guest and facebook link account isn't hidden, show facebook link login first
-		if (accountType == (int)AccountType.Unknown)
+		if (accountType == AccountType.Unknown)
 		{
 			if (socialCoreManager.GetFacebookLinkEnabled())
 			{
@@ -75,7 +75,7 @@ public class SceneController : MonoBehaviour
 				ShowGameListPanel();
 			}
 		}
-		else if (accountType == (int) AccountType.Facebook)
+		else if (accountType == AccountType.Facebook)
 		{
 			FacebookLogin(OnFacebookAccountLogin);
 		}

@@ -114,10 +114,10 @@ public class ScoreWidget : CategoryWidgetBase
         // The row height starts at the unexpanded background height, and each expansion below adds
         // exactly what it grows the background by. This keeps the layout spacing equal to the
         // drawn height.
-        layoutItem.m_layoutHeight = (float)FCGUI.GetWidgetSize(m_backgroundSprite).y;
+        layoutItem.m_layoutHeight = FCGUI.GetWidgetSize(m_backgroundSprite).y;
 
         float expandedCategoryLabelSize =
-            (float)FCGUI.GetWidgetSize(m_categoryLabel).y - originalCategoryLabelSize;
+            FCGUI.GetWidgetSize(m_categoryLabel).y - originalCategoryLabelSize;
         // Only growth over one unit is applied, so rounding noise is ignored and text shorter than
         // the original never shrinks the row. For example, a label going from 20 to 60 high grows
         // the row by 40.
@@ -128,7 +128,7 @@ public class ScoreWidget : CategoryWidgetBase
         }
 
         float expandedYourAnswerLabelSize =
-            (float)FCGUI.GetWidgetSize(m_youAnswerLabel).y - originalYourAnswerLabelSize;
+            FCGUI.GetWidgetSize(m_youAnswerLabel).y - originalYourAnswerLabelSize;
         if (expandedYourAnswerLabelSize > 1)
         {
             ExpandYouAnswer(expandedYourAnswerLabelSize);
@@ -192,11 +192,11 @@ public class ScoreWidget : CategoryWidgetBase
                 m_youChallengeBackgroundSprite.gameObject.SetActiveRecursively(true);
 
                 // get re-adjust the size of everything based on the number of lines.
-                float originalYourChallengeLabelSize = (float)FCGUI.GetWidgetSize(m_youChallengeLabel).y;
+                float originalYourChallengeLabelSize = FCGUI.GetWidgetSize(m_youChallengeLabel).y;
 
                 m_youChallengeLabel.text = yourChallenge;
                 float expandedYourChallengeLabelSize =
-                    (float)FCGUI.GetWidgetSize(m_youChallengeLabel).y - originalYourChallengeLabelSize;
+                    FCGUI.GetWidgetSize(m_youChallengeLabel).y - originalYourChallengeLabelSize;
                 if (expandedYourChallengeLabelSize > 1)
                 {
                     ExpandYouChallengeMessage(expandedYourChallengeLabelSize);
@@ -220,11 +220,11 @@ public class ScoreWidget : CategoryWidgetBase
                 m_themChallengeBackgroundSprite.gameObject.SetActiveRecursively(true);
 
                 // get re-adjust the size of everything based on the number of lines.
-                float originalTheirChallengeLabelSize = (float)FCGUI.GetWidgetSize(m_themChallengeLabel).y;
+                float originalTheirChallengeLabelSize = FCGUI.GetWidgetSize(m_themChallengeLabel).y;
 
                 m_themChallengeLabel.text = theirChallenge;
                 float expandedTheirChallengeLabelSize =
-                    (float)FCGUI.GetWidgetSize(m_themChallengeLabel).y - originalTheirChallengeLabelSize;
+                    FCGUI.GetWidgetSize(m_themChallengeLabel).y - originalTheirChallengeLabelSize;
                 if (expandedTheirChallengeLabelSize > 1)
                 {
                     ExpandThemChallengeMessage(expandedTheirChallengeLabelSize);
@@ -259,12 +259,12 @@ public class ScoreWidget : CategoryWidgetBase
         m_themScoreTab.m_scoreLabel.text = "+" + theirScore;
 
         // Get the new score widths and calculate the points to expand.
-        float yourNewScoreWidth = Mathf.Max(0f, (float)FCGUI.GetWidgetSize(m_youScoreTab.m_scoreLabel).x - yourOldScoreWidth);
-        float themNewScoreWidth = Mathf.Max(0f, (float)FCGUI.GetWidgetSize(m_themScoreTab.m_scoreLabel).x - themOldScoreWidth);
+        float yourNewScoreWidth = Mathf.Max(0f, FCGUI.GetWidgetSize(m_youScoreTab.m_scoreLabel).x - yourOldScoreWidth);
+        float themNewScoreWidth = Mathf.Max(0f, FCGUI.GetWidgetSize(m_themScoreTab.m_scoreLabel).x - themOldScoreWidth);
         // Expand if it's bigger than one
         if (yourNewScoreWidth > 1 && yourScore != -1)
         {
-            ExpandWidgetHorizontally(m_youScoreTab.m_backgroundSprite, (float)yourNewScoreWidth);
+            ExpandWidgetHorizontally(m_youScoreTab.m_backgroundSprite, yourNewScoreWidth);
             // The answer line width shrinks by the same rounded amount, so the answer wraps before
             // reaching the wider tab. For example, a score text growing from 20 to 44 wide widens
             // the tab by 24 and narrows the answer by 24.
@@ -272,7 +272,7 @@ public class ScoreWidget : CategoryWidgetBase
         }
         if (themNewScoreWidth > 1 && theirScore != -1)
         {
-            ExpandWidgetHorizontally(m_themScoreTab.m_backgroundSprite, (float)themNewScoreWidth);
+            ExpandWidgetHorizontally(m_themScoreTab.m_backgroundSprite, themNewScoreWidth);
             m_themAnswerLabel.lineWidth -= (int)Mathf.Round(themNewScoreWidth);
         }
 
@@ -644,8 +644,7 @@ public class ScoreWidget : CategoryWidgetBase
             Transform currWidgetTransform = transform;
 
             var i = 0;
-            var widgetsTotal = categoryWidgetCount;
-            while (i < widgetsTotal)
+            while (i < categoryWidgetCount)
             {
                 LayoutItem currWidget = layoutItems[i];
                 if (isPastCurrentWidget)

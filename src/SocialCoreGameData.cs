@@ -163,31 +163,31 @@ public class SocialCoreGameData
 	public virtual void ApplyGameAction(GameAction action, bool isExistingGame, bool allowRecentlyFinished)
 	{
 		int actionType = action.actionType;
-		if (actionType == (int)GameAction.ActionType.GameState)
+		if (actionType == GameAction.ActionType.GameState)
 		{
 			ApplyGameStateAction(action, isExistingGame, allowRecentlyFinished);
 		}
-		else if (actionType == (int)GameAction.ActionType.PlayerState)
+		else if (actionType == GameAction.ActionType.PlayerState)
 		{
 			ApplyPlayerStateAction(action);
 		}
-		else if (actionType == (int)GameAction.ActionType.PlayerStateList)
+		else if (actionType == GameAction.ActionType.PlayerStateList)
 		{
 			ApplyPlayerStateListAction(action);
 		}
-		else if (actionType == (int)GameAction.ActionType.Turn)
+		else if (actionType == GameAction.ActionType.Turn)
 		{
 			ApplyTurnAction(action);
 		}
-		else if (actionType == (int)GameAction.ActionType.NonTurnState)
+		else if (actionType == GameAction.ActionType.NonTurnState)
 		{
 			ApplyNonTurnStateAction(action);
 		}
-		else if (actionType == (int)GameAction.ActionType.Message)
+		else if (actionType == GameAction.ActionType.Message)
 		{
 			ApplyMessageAction(action, isExistingGame);
 		}
-		else if (actionType == (int)GameAction.ActionType.MatchType)
+		else if (actionType == GameAction.ActionType.MatchType)
 		{
 			ApplyMatchTypeAction(action);
 		}

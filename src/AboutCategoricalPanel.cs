@@ -24,11 +24,11 @@ public class AboutCategoricalPanel : TransitionPanel
         // keep all four equal so scrolled content stops just below the header.
         draggablePanel.boundTopOffset = HeaderPanel.Sizes.Small + m_topPadding;
         draggablePanel.boundBottomOffset = m_bottomPadding;
-        Vector3 p = m_layout.transform.localPosition;
+        Vector3 layoutPosition = m_layout.transform.localPosition;
         // Puts the top of the layout under the header: with ScreenTop 480 and padding 12, y = 480
         // - 80 = 400.
-        p.y = FCGUI.ScreenTop - (68f + m_topPadding);
-        m_layout.transform.localPosition = p;
+        layoutPosition.y = FCGUI.ScreenTop - (HeaderPanel.Sizes.Small + m_topPadding);
+        m_layout.transform.localPosition = layoutPosition;
     }
 
     protected override void OnPanelActivated()

@@ -117,7 +117,7 @@ public class ChallengePanel : TransitionPanel
 		}
 
 		// check if the pending action corresponds to challenge submission
-		if(pendingAction.m_actionType != 5)
+		if(pendingAction.m_actionType != WKActionType.ChallengeResponse)
 		{
 			return false;
 		}

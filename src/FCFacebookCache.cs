@@ -145,18 +145,18 @@ public class FCFacebookCache
 			Dictionary<string, SocialCoreGamePlayer> players = pair.Value.m_players;
 			foreach(KeyValuePair<string, SocialCoreGamePlayer> playerIdPair in players)
 			{
-				string playerId = playerIdPair.Value.m_facebookId;
-				if (playerId == null)
+				string facebookId = playerIdPair.Value.m_facebookId;
+				if (facebookId == null)
 				{
 					continue;
 				}
 
-				if (m_activeIds.Contains(playerId))
+				if (m_activeIds.Contains(facebookId))
 				{
 					continue;
 				}
 				
-				m_activeIds.Add(playerId);
+				m_activeIds.Add(facebookId);
 			}
 		}
 

@@ -48,9 +48,9 @@ public class FCFacebookManager : MonoBehaviour
 			GameObject go = GameObject.FindWithTag("FCFacebookManager");
 			if (null != go)
 			{
-				FCFacebookManager component = go.GetComponent<FCFacebookManager>();
-				component.Initialize();
-				return component;
+				FCFacebookManager manager = go.GetComponent<FCFacebookManager>();
+				manager.Initialize();
+				return manager;
 			}
 			else
 			{
@@ -629,9 +629,9 @@ public class FCFacebookManager : MonoBehaviour
 		{
 			// Holds the name before this update. A first name, or a different one, counts as a
 			// change.
-			string newName = entry.m_displayName;
+			string oldName = entry.m_displayName;
 			entry.m_displayName = resultTable["name"] as string;
-			if ((newName == null) || (!entry.m_displayName.Equals(newName)))
+			if ((oldName == null) || (!entry.m_displayName.Equals(oldName)))
 			{
 				changed = true;
 			}
@@ -640,9 +640,9 @@ public class FCFacebookManager : MonoBehaviour
 		bool requestTexture = false;
 		if (dataTable["url"] != null)
 		{
-			string newUrl = entry.m_profilePictureURL;
+			string oldUrl = entry.m_profilePictureURL;
 			entry.m_profilePictureURL = (string)dataTable["url"];
-			if ((newUrl == null) || (!entry.m_profilePictureURL.Equals(newUrl)))
+			if ((oldUrl == null) || (!entry.m_profilePictureURL.Equals(oldUrl)))
 			{
 				// A missing is_silhouette counts as a silhouette. A silhouette keeps the new URL
 				// but downloads no texture and alone does not mark the entry changed.

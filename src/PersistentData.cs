@@ -79,8 +79,8 @@ public class PersistentData : MonoBehaviour
 		} 
 		else 
 		{
-			WKPendingAction attempt = WKPendingAction.CreateFromString(allPendingActionStrings);
-			return attempt;
+			WKPendingAction pendingAction = WKPendingAction.CreateFromString(allPendingActionStrings);
+			return pendingAction;
 		}
 	}
 	
@@ -396,10 +396,10 @@ public class PersistentData : MonoBehaviour
 				if (!gameDataDict.ContainsKey(splitEntry[0]))
 					continue;
 
-				int count2 = 0;
-				if (!int.TryParse(splitEntry[1], out count2))
+				int messageCount = 0;
+				if (!int.TryParse(splitEntry[1], out messageCount))
 					continue;
-				m_messageCounts[splitEntry[0]] = count2;
+				m_messageCounts[splitEntry[0]] = messageCount;
 				m_keys.Add(splitEntry[0]);
 			}
 

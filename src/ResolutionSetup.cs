@@ -198,8 +198,8 @@ public class ResolutionSetup : MonoBehaviour
         {
             // easy case just pick width for scaling OR 
             // (we don't wanna scale by height so we need to determine which side is bigger and therefore if not width, it's height)
-            int requiredHorizontal = (int)Mathf.Round((float)Screen.height / widthScaleFactor);
-            uiRoot.manualHeight = requiredHorizontal;
+            int requiredHeight = (int)Mathf.Round((float)Screen.height / widthScaleFactor);
+            uiRoot.manualHeight = requiredHeight;
 
             m_scaleFactor = widthScaleFactor;
         }
@@ -259,14 +259,14 @@ public class ResolutionSetup : MonoBehaviour
     {
         // The width is in pixels in the current orientation: below 400 gives SD, 400 to 999 gives
         // HD, 1000 and up gives UD. For example, 480 gives HD and 1080 gives UD.
-        int widthDiff = Screen.width;
+        int screenWidth = Screen.width;
 
-        if (widthDiff < 400)
+        if (screenWidth < 400)
         {
             return AtlasQuality.StandardDefinition;
         }
 
-        if (widthDiff < 1000)
+        if (screenWidth < 1000)
         {
             return AtlasQuality.HighDefinition;
         }

@@ -137,15 +137,15 @@ public class ScoreWidget : CategoryWidgetBase
 
         // The challenge lines get both the old and the new height, because they are resized to the
         // grown answer here rather than moved by ExpandThemAnswer.
-        float newAPMHeight = FCGUI.GetWidgetSize(m_themAnswerLabel).y;
-        float expandedTheirAnswerLabelSize = newAPMHeight - originalTheirAnswerLabelSize;
+        float newTheirAnswerLabelSize = FCGUI.GetWidgetSize(m_themAnswerLabel).y;
+        float expandedTheirAnswerLabelSize = newTheirAnswerLabelSize - originalTheirAnswerLabelSize;
         if (expandedTheirAnswerLabelSize > 1)
         {
             ExpandThemAnswer(expandedTheirAnswerLabelSize);
             layoutItem.m_layoutHeight += expandedTheirAnswerLabelSize;
 
             // Expand Challenge Lines
-            m_challengeLines.Expand(originalTheirAnswerLabelSize, newAPMHeight);
+            m_challengeLines.Expand(originalTheirAnswerLabelSize, newTheirAnswerLabelSize);
         }
 
         // Disable the challenge lines

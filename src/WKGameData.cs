@@ -110,11 +110,11 @@ public class WKGameData : SocialCoreGameData {
                             "\"m_playerId\":\"" + m_playerId + "\"," +
                             "\"m_players\":{";
         int i = 0;
-        int l = m_players.Count;
-        while (i < l) {
+        int playerCount = m_players.Count;
+        while (i < playerCount) {
             string index = "" + i;
             jsonStr += "\"" + index + "\"" + ":" + m_players[index].ToJsonString();
-            if (i + 1 < l) {
+            if (i + 1 < playerCount) {
                 jsonStr += ",";
             }
             i++;
@@ -127,35 +127,35 @@ public class WKGameData : SocialCoreGameData {
                     "\"m_acceptedInvitation\":\"" + m_acceptedInvitation + "\"," +
                     "\"m_recentlyFinishedPurgeTime\":" + m_recentlyFinishedPurgeTime + "," +
                     "\"m_messages\":[";
-        int j = 0, k = m_messages.Count;
-        while (j < k) {
-            jsonStr += m_messages[j].ToJsonString();
-            if (j + 1 < k) {
+        int messageIndex = 0, messageCount = m_messages.Count;
+        while (messageIndex < messageCount) {
+            jsonStr += m_messages[messageIndex].ToJsonString();
+            if (messageIndex + 1 < messageCount) {
                 jsonStr += ",";
             }
-            j++;
+            messageIndex++;
         }
         jsonStr += "]," +
                     "\"m_wkGameRounds\":[";
-        int m = 0, n = m_wkGameRounds.Count;
-        while (m < n) {
-            jsonStr += m_wkGameRounds[m].ToJsonString();
-            if (m + 1 < n) {
+        int roundIndex = 0, roundCount = m_wkGameRounds.Count;
+        while (roundIndex < roundCount) {
+            jsonStr += m_wkGameRounds[roundIndex].ToJsonString();
+            if (roundIndex + 1 < roundCount) {
                 jsonStr += ",";
             }
-            m++;
+            roundIndex++;
         }
         jsonStr += "],";
         // When no packs are set, the key is left out entirely rather than written as null.
         if (m_wkCategoryPackIds != null) {
             jsonStr += "\"m_wkCategoryPackIds\":[";
-            int o = 0, p = m_wkCategoryPackIds.Length;
-            while (o < p) {
-                jsonStr += m_wkCategoryPackIds[o];
-                if (o + 1 < p) {
+            int packIndex = 0, packCount = m_wkCategoryPackIds.Length;
+            while (packIndex < packCount) {
+                jsonStr += m_wkCategoryPackIds[packIndex];
+                if (packIndex + 1 < packCount) {
                     jsonStr += ",";
                 }
-                o++;
+                packIndex++;
             }
             jsonStr += "],";
         }
@@ -419,10 +419,10 @@ public class WKGameData : SocialCoreGameData {
         }
         int length = separated.Length;
         List<int> intList = new List<int>();
-        int tempVal = 0;
+        int packId = 0;
         for (int i = 0; i < length; i++) {
-            if (int.TryParse(separated[i], out tempVal)) {
-                intList.Add(tempVal);
+            if (int.TryParse(separated[i], out packId)) {
+                intList.Add(packId);
             }
         }
         return intList.ToArray();

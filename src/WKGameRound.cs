@@ -69,14 +69,14 @@ public class WKGameRound {
         jsonStr += "\"m_bonusLetters\":\"" + m_bonusLetters + "\",";
 
         jsonStr += "\"m_categories\":[";
-        int j = 0, k = m_categories.Length;
-        while (j < k) {
-            string escapedString = FCUtility.EscapeJson(m_categories[j]);
+        int categoryIndex = 0, categoryCount = m_categories.Length;
+        while (categoryIndex < categoryCount) {
+            string escapedString = FCUtility.EscapeJson(m_categories[categoryIndex]);
             jsonStr += "\"" + escapedString + "\"";
-            if (j + 1 < k) {
+            if (categoryIndex + 1 < categoryCount) {
                 jsonStr += ",";
             }
-            j++;
+            categoryIndex++;
         }
         jsonStr += "],";
 
@@ -87,14 +87,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int a = 0, b = m_yourAnswers.Length;
-            while (a < b) {
-                string escapedString = FCUtility.EscapeJson(m_yourAnswers[a]);
+            int i = 0, count = m_yourAnswers.Length;
+            while (i < count) {
+                string escapedString = FCUtility.EscapeJson(m_yourAnswers[i]);
                 jsonStr += "\"" + escapedString + "\"";
-                if (a + 1 < b) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                a++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -104,14 +104,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int c = 0, d = m_theirAnswers.Length;
-            while (c < d) {
-                string escapedString = FCUtility.EscapeJson(m_theirAnswers[c]);
+            int i = 0, count = m_theirAnswers.Length;
+            while (i < count) {
+                string escapedString = FCUtility.EscapeJson(m_theirAnswers[i]);
                 jsonStr += "\"" + escapedString + "\"";
-                if (c + 1 < d) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                c++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -121,14 +121,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int e = 0, f = m_yourChallenges.Length;
-            while (e < f) {
-                string challengeIndex = "" + m_yourChallenges[e];
+            int i = 0, count = m_yourChallenges.Length;
+            while (i < count) {
+                string challengeIndex = "" + m_yourChallenges[i];
                 jsonStr += challengeIndex;
-                if (e + 1 < f) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                e++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -138,14 +138,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int g = 0, h = m_theirChallenges.Length;
-            while (g < h) {
-                string challengeIndex = "" + m_theirChallenges[g];
+            int i = 0, count = m_theirChallenges.Length;
+            while (i < count) {
+                string challengeIndex = "" + m_theirChallenges[i];
                 jsonStr += challengeIndex;
-                if (g + 1 < h) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                g++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -155,14 +155,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int m = 0, n = m_yourChallengeMessages.Length;
-            while (m < n) {
-                string escapedString = FCUtility.EscapeJson(m_yourChallengeMessages[m]);
+            int i = 0, count = m_yourChallengeMessages.Length;
+            while (i < count) {
+                string escapedString = FCUtility.EscapeJson(m_yourChallengeMessages[i]);
                 jsonStr += "\"" + escapedString + "\"";
-                if (m + 1 < n) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                m++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -172,14 +172,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int o = 0, p = m_theirChallengeMessages.Length;
-            while (o < p) {
-                string escapedString = FCUtility.EscapeJson(m_theirChallengeMessages[o]);
+            int i = 0, count = m_theirChallengeMessages.Length;
+            while (i < count) {
+                string escapedString = FCUtility.EscapeJson(m_theirChallengeMessages[i]);
                 jsonStr += "\"" + escapedString + "\"";
-                if (o + 1 < p) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                o++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -189,14 +189,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int q = 0, r = m_yourChallengeRejections.Length;
-            while (q < r) {
-                string challengeIndex = "" + m_yourChallengeRejections[q];
+            int i = 0, count = m_yourChallengeRejections.Length;
+            while (i < count) {
+                string challengeIndex = "" + m_yourChallengeRejections[i];
                 jsonStr += challengeIndex;
-                if (q + 1 < r) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                q++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -206,14 +206,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int s = 0, t = m_theirChallengeRejections.Length;
-            while (s < t) {
-                string challengeIndex = "" + m_theirChallengeRejections[s];
+            int i = 0, count = m_theirChallengeRejections.Length;
+            while (i < count) {
+                string challengeIndex = "" + m_theirChallengeRejections[i];
                 jsonStr += challengeIndex;
-                if (s + 1 < t) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                s++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -223,14 +223,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int u = 0, v = m_yourChallengeResponseMessages.Length;
-            while (u < v) {
-                string escapedString = FCUtility.EscapeJson(m_yourChallengeResponseMessages[u]);
+            int i = 0, count = m_yourChallengeResponseMessages.Length;
+            while (i < count) {
+                string escapedString = FCUtility.EscapeJson(m_yourChallengeResponseMessages[i]);
                 jsonStr += "\"" + escapedString + "\"";
-                if (u + 1 < v) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                u++;
+                i++;
             }
             jsonStr += "],";
         }
@@ -240,14 +240,14 @@ public class WKGameRound {
             jsonStr += "null,";
         } else {
             jsonStr += "[";
-            int w = 0, x = m_theirChallengeResponseMessages.Length;
-            while (w < x) {
-                string escapedString = FCUtility.EscapeJson(m_theirChallengeResponseMessages[w]);
+            int i = 0, count = m_theirChallengeResponseMessages.Length;
+            while (i < count) {
+                string escapedString = FCUtility.EscapeJson(m_theirChallengeResponseMessages[i]);
                 jsonStr += "\"" + escapedString + "\"";
-                if (w + 1 < x) {
+                if (i + 1 < count) {
                     jsonStr += ",";
                 }
-                w++;
+                i++;
             }
             jsonStr += "],";
         }

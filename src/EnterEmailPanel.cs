@@ -57,12 +57,12 @@ public class EnterEmailPanel : TransitionPanel
     }
     else if (status == SocialCoreStatus.AccountAlreadyExists)
     {
-      // The user id and account type are passed on before routing, including for type 1, which
-      // goes to the Facebook reset screen.
+      // The user id and account type are passed on before routing, also for a Facebook account,
+      // which goes to the Facebook reset screen.
       m_enterPasswordPanel.m_userId = userId;
       m_enterPasswordPanel.m_accountType = accountType;
 
-      if (accountType == 1)
+      if (accountType == AccountType.Facebook)
       {
         m_transitionManager.TransitionForward(m_resetPasswordFacebookPanel);
       }

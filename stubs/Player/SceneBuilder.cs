@@ -311,12 +311,12 @@ public class SceneBuilder
 				return null;
 			}
 			Array array = Array.CreateInstance(type.GetElementType(), count);
+			// Rows with an item id are the category packs in order (0 = everyone's).
+			FieldInfo itemId = type.GetElementType().GetField("m_itemId");
 			for (int i = 0; i < count; ++i)
 			{
 				object element = Child(holder, name + i, type.GetElementType(), inPrefab, depth);
 				array.SetValue(element, i);
-				// Rows with an item id are the category packs in order (0 = everyone's).
-				FieldInfo itemId = type.GetElementType().GetField("m_itemId");
 				if (itemId != null)
 				{
 					itemId.SetValue(element, i);

@@ -247,8 +247,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		var (host, guest, n) = NewGame(m_server.Root);
 		m_server.Server.FindUser("playhost" + n).Password = "secret1";
 		TestPlayer otherDevice = new TestPlayer(m_server.Root);
-		otherDevice.Run("tap OnEmailButtonClicked", "type 1 playhost" + n + "@example.com", "tap OnPlayButtonClicked",
-			"type 1 secret1", "tap OnPlayButtonClicked", "tap OnClick 1", "tap OnPlayButtonClicked", "type 1 zz");
+		otherDevice.SignIn("playhost" + n + "@example.com", "secret1").Run("tap OnClick 1", "tap OnPlayButtonClicked", "type 1 zz");
 
 		Answer(host, "a");
 		otherDevice.Run("tap OnFinishedButtonClicked", "tap OnSubmitButtonClicked");

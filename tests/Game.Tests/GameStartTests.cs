@@ -1,5 +1,3 @@
-using System.Reflection;
-using System.Runtime.Loader;
 using GameServer;
 using Newtonsoft.Json;
 
@@ -94,7 +92,7 @@ public class GameStartTests : IClassFixture<ServerFixture>
 		string users = Path.Combine(Directory.CreateTempSubdirectory("facebook").FullName, "users.json");
 		File.WriteAllText(users, "{ \"users\": [ { \"id\": \"fbmail\", \"name\": \"Fay\" } ] }");
 		TestPlayer fay = new TestPlayer(m_server.Root);
-		Type facebook = AssemblyLoadContext.GetLoadContext(fay.Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType("FacebookStandIn");
+		Type facebook = fay.EngineType("FacebookStandIn");
 		facebook.GetProperty("UsersFile").SetValue(null, users);
 		facebook.GetProperty("UserId").SetValue(null, "fbmail");
 		fay.Run("tap OnFacebookButtonClicked", "tap OnStartGameButtonClicked", "tap OnInviteFriendButtonClicked", "tap OnEmailButtonClicked",
@@ -111,7 +109,7 @@ public class GameStartTests : IClassFixture<ServerFixture>
 		ann.Run("tap OnSettingsButtonClicked", "tap OnEditPasswordButtonClicked", "type 1 none", "type 2 secret1", "type 3 secret1",
 			"tap OnChangeButtonClicked", "tap OnSignOutButtonClicked", "tap OnSignOutButtonClicked");
 		m_server.Server.FindUser("packann").OwnedItems.Add(2);
-		ann.Run("tap OnEmailButtonClicked", "type 1 packann@example.com", "tap OnPlayButtonClicked", "type 1 secret1", "tap OnPlayButtonClicked");
+		ann.SignIn("packann@example.com", "secret1");
 
 		ann.Run("tap OnStartGameButtonClicked", "tap OnInviteFriendButtonClicked", "tap OnUsernameButtonClicked", "tap OnChooseCategoriesButtonClicked");
 		string shown = Shows(ann, "ChooseCategoriesPanel", "mark m_checkmark (m_buttons0)\n  mark m_lock (m_buttons1)\n  mark m_checkmark (m_buttons2)\n");

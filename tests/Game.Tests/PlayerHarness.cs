@@ -72,8 +72,7 @@ public sealed class TestPlayer
 	/// stand-ins' test hooks, e.g. Static("GoogleIAB", "TestMakeNextPurchaseSucceed").</summary>
 	public object Static(string typeName, string member)
 	{
-		Type type = Game.GetType(typeName)
-			?? AssemblyLoadContext.GetLoadContext(Game).LoadFromAssemblyName(new AssemblyName("Engine")).GetType(typeName);
+		Type type = Game.GetType(typeName) ?? EngineType(typeName);
 		PropertyInfo property = type.GetProperty(member);
 		return property != null ? property.GetValue(null) : type.GetMethod(member).Invoke(null, null);
 	}
@@ -90,6 +89,13 @@ public sealed class TestPlayer
 		{
 			Run("tap OnSkipButtonClicked");
 		}
+		return this;
+	}
+
+	/// <summary>Signs in to an e-mail account with its password and lands on the game list.</summary>
+	public TestPlayer SignIn(string email, string password)
+	{
+		Run("tap OnEmailButtonClicked", "type 1 " + email, "tap OnPlayButtonClicked", "type 1 " + password, "tap OnPlayButtonClicked");
 		return this;
 	}
 }

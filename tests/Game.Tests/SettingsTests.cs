@@ -14,8 +14,8 @@ public class SettingsTests : IClassFixture<ServerFixture>
 	// What SocialCoreManager holds for the session, read with one of its own getters.
 	private static object Session(TestPlayer player, string getter)
 	{
-		Type type = player.Game.GetType("SocialCoreManager");
-		return type.GetMethod(getter).Invoke(type.GetMethod("GetInstance").Invoke(null, null), null);
+		object manager = player.Static("SocialCoreManager", "GetInstance");
+		return manager.GetType().GetMethod(getter).Invoke(manager, null);
 	}
 
 	[Fact]
@@ -82,7 +82,7 @@ public class SettingsTests : IClassFixture<ServerFixture>
 		player.Run("quit");
 
 		TestPlayer again = new TestPlayer(m_server.Root, player.DataPath);
-		again.Run("tap OnEmailButtonClicked", "type 1 password@example.com", "tap OnPlayButtonClicked", "type 1 second2", "tap OnPlayButtonClicked");
+		again.SignIn("password@example.com", "second2");
 		Assert.Equal("GameListPanel", again.Panel);
 	}
 
@@ -195,8 +195,8 @@ public class SettingsTests : IClassFixture<ServerFixture>
 			"tap OnChangeButtonClicked", "tap OnSignOutButtonClicked", "tap OnSignOutButtonClicked");
 		player.SignUp("push-other@example.com").Run("tap OnSettingsButtonClicked");
 		Assert.Contains("checked m_pushCheckSprite", player.Run("show"));
-		player.Run("tap OnSignOutButtonClicked", "tap OnSignOutButtonClicked", "tap OnEmailButtonClicked", "type 1 push@example.com",
-			"tap OnPlayButtonClicked", "type 1 pushpw", "tap OnPlayButtonClicked", "tap OnSettingsButtonClicked");
+		player.Run("tap OnSignOutButtonClicked", "tap OnSignOutButtonClicked");
+		player.SignIn("push@example.com", "pushpw").Run("tap OnSettingsButtonClicked");
 		Assert.DoesNotContain("m_pushCheckSprite", player.Run("show"));
 		Assert.Empty(user.PushTokens);
 	}

@@ -169,7 +169,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 
 		TestPlayer again = new TestPlayer(m_server.Root, player.DataPath);
 		m_server.Server.FindUser("noads@example.com").Password = "secret1";
-		again.Run("tap OnEmailButtonClicked", "type 1 noads@example.com", "tap OnPlayButtonClicked", "type 1 secret1", "tap OnPlayButtonClicked");
+		again.SignIn("noads@example.com", "secret1");
 		Assert.Equal("GameListPanel", again.Panel);
 		Assert.False((bool)again.Static("AdMobAndroid", "IsBannerShowing"));
 		again.Run("tap OnShopButtonClicked");

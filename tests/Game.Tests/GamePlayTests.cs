@@ -32,12 +32,27 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 			.Select(l => l.Substring(l.IndexOf(" " + name + ": ") + name.Length + 3)).ToList();
 	}
 
+	/// <summary>From the overview: opens the round's answers; the required letters.</summary>
+	private static string Play(TestPlayer player)
+	{
+		return string.Concat(Shown(player.Run("tap OnPlayButtonClicked", "show"), "m_tilePrefab(Clone)").Take(2)).ToLower();
+	}
+
 	/// <summary>From the overview: plays the round, answering the first two categories with the required letters and
 	/// EXTRA once and twice; the required letters.</summary>
 	private static string Answer(TestPlayer player, string extra)
 	{
-		string required = string.Concat(Shown(player.Run("tap OnPlayButtonClicked", "show"), "m_tilePrefab(Clone)").Take(2)).ToLower();
+		string required = Play(player);
 		player.Run("type 1 " + required + extra, "type 2 " + required + extra + extra, "tap OnFinishedButtonClicked", "tap OnSubmitButtonClicked");
+		return required;
+	}
+
+	/// <summary>The host answers, then the guest, who opens the game from the list; the host's required letters.</summary>
+	private static string BothAnswer(TestPlayer host, TestPlayer guest)
+	{
+		string required = Answer(host, "a");
+		Open(guest);
+		Answer(guest, "e");
 		return required;
 	}
 
@@ -45,9 +60,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 	/// the host reviews without challenging and is on the overview.</summary>
 	private static string Challenged(TestPlayer host, TestPlayer guest)
 	{
-		string required = Answer(host, "a");
-		Open(guest);
-		Answer(guest, "e");
+		string required = BothAnswer(host, guest);
 		guest.Run("tap OnPlayButtonClicked", "tap OnChallengeButtonClicked 1", "tap OnChallengeButtonClicked 2",
 			"type 1 not a real one", "tap OnSubmitButtonClicked");
 		host.Run("pause", "resume", "tap OnPlayButtonClicked", "tap OnSubmitButtonClicked");
@@ -106,7 +119,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		// an invitee has no resign button
 		Assert.DoesNotContain("OnResignButtonClicked", guest.Run("show"));
 		Assert.Equal("OnResignButtonClicked: the button is hidden\n", guest.Run("tap OnResignButtonClicked"));
-		string required = string.Concat(Shown(guest.Run("tap OnPlayButtonClicked", "show"), "m_tilePrefab(Clone)").Take(2)).ToLower();
+		string required = Play(guest);
 		Assert.Equal("OnTimeBoostButtonClicked: the button is not enabled\n", guest.Run("tap OnTimeBoostButtonClicked"));
 		Assert.Contains("m_label: Time's up!", guest.Run("wait 123", "show"));
 		Assert.Equal("no input 1\n", guest.Run("type 1 " + required));
@@ -130,9 +143,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 	public void AReviewShowsBothAnswersAndItsChallengesReachTheOtherPlayer()
 	{
 		var (host, guest, n) = NewGame(m_server.Root);
-		string required = Answer(host, "a");
-		Open(guest);
-		Answer(guest, "e");
+		string required = BothAnswer(host, guest);
 		string shown = guest.Run("tap OnPlayButtonClicked", "show");
 		Assert.StartsWith("panel: ReviewPanel", shown);
 		Assert.Equal(new[] { required + "e", required + "ee" }, Shown(shown, "m_youAnswerLabel"));
@@ -174,9 +185,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 	public void ARoundButtonOpensTheRoundsPointsTimeBonusesAndTotals()
 	{
 		var (host, guest, n) = NewGame(m_server.Root);
-		Answer(host, "a");
-		Open(guest);
-		Answer(guest, "e");
+		BothAnswer(host, guest);
 		guest.Run("tap OnPlayButtonClicked", "tap OnSubmitButtonClicked");
 		host.Run("pause", "resume", "tap OnPlayButtonClicked", "tap OnSubmitButtonClicked");
 		string overview = host.Run("show");
@@ -262,7 +271,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 		using GameServerStandIn server = new GameServerStandIn();
 		int port = server.Start();
 		var (host, guest, n) = NewGame(server.Root);
-		string required = string.Concat(Shown(host.Run("tap OnPlayButtonClicked", "show"), "m_tilePrefab(Clone)").Take(2)).ToLower();
+		string required = Play(host);
 		host.Run("type 1 " + required + "|x");
 		server.Stop();
 		host.Run("tap OnFinishedButtonClicked", "tap OnSubmitButtonClicked");
@@ -281,9 +290,7 @@ public class GamePlayTests : IClassFixture<ServerFixture>
 	public void AnAnswerCardFromTheReviewOrScorePanelIsWrittenAndHandedToTheShareSheet()
 	{
 		var (host, guest, n) = NewGame(m_server.Root);
-		Answer(host, "a");
-		Open(guest);
-		Answer(guest, "e");
+		BothAnswer(host, guest);
 		guest.Run("tap OnPlayButtonClicked", "tap OnCategoryNameClicked 1", "tap OnBackButtonClicked", "tap OnClick 1", "tap OnCategoryNameClicked 2");
 		Assert.Equal("ScorePanel", guest.Panel);
 

@@ -86,12 +86,19 @@ public class SettingsTests : IClassFixture<ServerFixture>
 		Assert.Equal("GameListPanel", again.Panel);
 	}
 
+	/// <summary>An account made on another device; a new player asks to reset its password.</summary>
+	private TestPlayer ForgotPassword(string email)
+	{
+		new TestPlayer(m_server.Root).SignUp(email);
+		TestPlayer player = new TestPlayer(m_server.Root);
+		player.Run("tap OnEmailButtonClicked", "type 1 " + email, "tap OnPlayButtonClicked", "tap OnForgotPasswordButtonClicked");
+		return player;
+	}
+
 	[Fact]
 	public void ForgotPasswordMailsAPasswordThatSignsIn()
 	{
-		new TestPlayer(m_server.Root).SignUp("forgot@example.com");
-		TestPlayer player = new TestPlayer(m_server.Root);
-		player.Run("tap OnEmailButtonClicked", "type 1 forgot@example.com", "tap OnPlayButtonClicked", "tap OnForgotPasswordButtonClicked");
+		TestPlayer player = ForgotPassword("forgot@example.com");
 		Assert.Equal("ResetPasswordPanel", player.Panel);
 		player.Run("tap OnResetButtonClicked");
 		Assert.Equal("ResetPasswordSuccessPanel", player.Panel);
@@ -106,9 +113,7 @@ public class SettingsTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void AFacebookAccountIsSentToTheFacebookResetPanel()
 	{
-		new TestPlayer(m_server.Root).SignUp("facebook-reset@example.com");
-		TestPlayer player = new TestPlayer(m_server.Root);
-		player.Run("tap OnEmailButtonClicked", "type 1 facebook-reset@example.com", "tap OnPlayButtonClicked", "tap OnForgotPasswordButtonClicked");
+		TestPlayer player = ForgotPassword("facebook-reset@example.com");
 		// The server answers the reset as a Facebook account (status 9).
 		m_server.Server.FindUser("facebook-reset@example.com").AccountType = GameServerStandIn.AccountFacebook;
 		player.Run("tap OnResetButtonClicked");
